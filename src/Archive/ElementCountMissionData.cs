@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "ElementCountData", menuName = "ScriptableObjects/ElementCountMissionData")]
+public class ElementCountMissionScreenData : MissionScreenData
+{
+    public ElementCountData[] elementsCountData;
+}

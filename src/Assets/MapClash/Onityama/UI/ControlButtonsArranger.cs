@@ -1,0 +1,7 @@
+using Fenmetro;
+using UnityEngine;
+
+[System.Serializable]
+public class ControlButtonsArranger : EnumArranger<ControlElements, GameObject>
+{
+}

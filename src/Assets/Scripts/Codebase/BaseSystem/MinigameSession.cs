@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MinigameSession : MonoBehaviour
+{
+    public string scene = "FashionShow";
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MultiPlayerFashionInfo : MonoBehaviour
+{
+    public PlayerFashionInfo[] playerInfos;
+}

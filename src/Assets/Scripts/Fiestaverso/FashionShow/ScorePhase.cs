@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ScoreNode : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

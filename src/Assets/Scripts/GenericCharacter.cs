@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GenericCharacter : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

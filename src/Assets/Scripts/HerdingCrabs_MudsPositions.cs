@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Random = UnityEngine.Random;
+
+
+public class CrabsMudsPositions : MonoBehaviour
+{
+    [SerializeField]
+    CrabsMudSelector[] mudPositions;
+    public CrabsMudSelector[] MudPositions => mudPositions;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Random = UnityEngine.Random;
+
+
+public class CrabsPumpkinsPositions : MonoBehaviour
+{
+    [SerializeField]
+    CrabsPumpkin[] pumpkins;
+    public CrabsPumpkin[] Pumpkins => pumpkins;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "CluesMissionData", menuName = "ScriptableObjects/CluesMissionData")]
+public class CluesMissionScreenData : MissionScreenData
+{
+    public int cluesAmount = 3;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "MissionAvatar", menuName = "ScriptableObjects/MissionAvatarImage")]
+public class MissionAvatarImage : ScriptableObject
+{
+    public Sprite image;
+}

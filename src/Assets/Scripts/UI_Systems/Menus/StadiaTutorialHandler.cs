@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StadiaTutorialHandler : StadiaHandler
+{
+    private StadiaTutorialController controllerTutorial;
+    private StadiaTutorialController keyboardTutorial;
+}

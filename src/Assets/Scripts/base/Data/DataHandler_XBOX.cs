@@ -1,0 +1,13 @@
+using MiniJSON;
+using UnityEngine;
+
+
+
+public class DataHandler_XBOX : DataHandler
+{
+    public DataHandler_XBOX()
+    {
+        
+    }
+
+}

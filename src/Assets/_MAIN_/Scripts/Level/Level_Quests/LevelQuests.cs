@@ -1,0 +1,6 @@
+using Fenmetro;
+using MiniJSON;
+using UnityEngine;
+
+public class LevelQuests : GameNode
+{ }

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class GoCountDownNode : GameNode
+{
+    void OnEnable()
+    {
+        GoCountDown gCountDown = GetResource<GoCountDown>("");
+        if(gCountDown != null)
+        {
+            gCountDown.OnCountdownFinished += OnCountdownFinished;
+            gCountDown.BeginCountdown();
+        }
+        else 
+        {
+            onStepDone(this);
+        }
+    }
+
+    void OnCountdownFinished() 
+    {
+        onStepDone(this);
+    }
+}

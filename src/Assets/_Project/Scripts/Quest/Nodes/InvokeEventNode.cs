@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class InvokeEventNode : GameNode
+{
+    public UnityEvent unityEvent;
+
+    void OnEnable()
+    {
+        if(unityEvent != null)
+            unityEvent.Invoke();
+    }
+
+    void Update()
+    {
+        onStepDone(this);
+    }
+}

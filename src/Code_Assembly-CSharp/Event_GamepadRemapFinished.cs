@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+public class Event_GamepadRemapFinished : IEvent
+{
+    public Dictionary<GamepadAction, GamepadButtons> primaryConfig;
+
+    public Dictionary<GamepadAction, GamepadButtons> secondaryConfig;
+
+    public Event_GamepadRemapFinished(Dictionary<GamepadAction, GamepadButtons> primaryConfig, Dictionary<GamepadAction, GamepadButtons> secondaryConfig)
+    {
+        this.primaryConfig = primaryConfig;
+        this.secondaryConfig = secondaryConfig;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PickUpPumpkin : MonoBehaviour
+{
+    public CharacterTrigger trigger;
+    public Animator animator;
+}

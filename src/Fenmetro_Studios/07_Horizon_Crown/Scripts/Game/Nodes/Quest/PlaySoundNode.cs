@@ -1,0 +1,45 @@
+using Fenmetro;
+using UnityEngine;
+
+public class PlaySoundNode : GameNode
+{
+    public AudioSource audioSource;
+    public bool waitUntilStop;
+
+    [SerializeField]
+    private float delay;
+
+    private bool jobDone;
+    private float time;
+
+    void OnEnable()
+    {
+        jobDone = false;
+
+        NonPersistentSingleton<BaseSystem>.Get().asyncUtils.DelayedAction(() =>
+        {
+            Debug.Log($"Play: {audioSource.clip}");
+            audioSource.Play();
+        }, delay);
+    }
+
+    public override void Dispose()
+    {
+    }
+
+    void Update()
+    {
+        time += Time.deltaTime;
+
+        gameObject.SetActive(!jobDone || audioSource.isPlaying);
+
+        if (waitUntilStop && (!audioSource.isPlaying && time >= delay) || !waitUntilStop)
+        {
+            if (!jobDone)
+            {
+                jobDone = true;
+                onStepDone(this);            
+            }           
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ResetParentNode : GameNode
+{
+    void OnEnable()
+    {
+        parent.ResetNode(true);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Fenmetro;
+
+public class NPCSet : MonoBehaviour
+{
+    public SpeakerCharacter[] GetSpeakerCharacters ()
+    {
+        return GetComponentsInChildren<SpeakerCharacter>();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "MLP/SingleRoadData")]
+public class SingleRoadData : ScriptableObject
+{
+    public LevelRoad levelRoad;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using XNode;
+
+public class DisablePlayerMeshNode : GameNode
+{
+    public MeshRenderer [] playerMeshes;
+    private void Start()
+    {
+        GetCharacter().gameObject.SetActive(false);
+        onStepDone.Invoke(this); 
+    }
+}

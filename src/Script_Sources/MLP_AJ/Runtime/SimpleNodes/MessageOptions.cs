@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "Data", menuName = "ScriptableObjects/MessageOptions", order = 3)]
+public class MessageOptions : ScriptableObject {
+    public MessageObject messageObject;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PauseNode : GameNode {
+    void OnEnable() {
+        Debug.Break();
+    }
+
+    void Update() {
+        onStepDone(this);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ConditionObject : ScriptableObject
+{
+    public virtual bool CheckCondition(GameNode node)
+    {
+        return false;
+    }
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using Fenmetro;
+using SaveGameData;
+using DG.Tweening;
+using TMPro;
+using I2.Loc;
+
+public class ScorePhase : MinigamePhase
+{
+    [SerializeField] protected MinigameBase minigameBase;
+    public SequenceNode sequenceNode;
+    public ScoreScreen scoreScreen;
+
+    private void OnEnable()
+    {
+        sequenceNode.onStepDone += LoadWinScene;
+    }
+
+    private void OnDisable()
+    {
+        sequenceNode.onStepDone -= LoadWinScene;
+    }
+
+    protected virtual void OnRepeatClicked()
+    {
+        minigame.MoveToNextPhase();
+    }
+
+    public override void EnterPhase()
+    {
+        minigameBase.FillScores(scoreScreen);
+        sequenceNode.ResetNode(true);
+    }
+
+    void LoadWinScene(GameNode gameNode)
+    {
+
+    }
+
+    public override void ExitPhase()
+    {
+    }
+
+    public override void UpdatePhase()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ButtonFashion : MonoBehaviour
+{
+    public CharacterModel model;
+    public Image iconImage;
+    public RectTransform[] backgroundImages;
+}

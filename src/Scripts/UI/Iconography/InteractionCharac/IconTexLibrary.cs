@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "IconTexLibrary", menuName = "IconLibrary/Textures")]
+public class IconTexLibrary : ScriptableObject
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LargeButton : MonoBehaviour
+{
+    public Transform scalableButton;
+    public Transform backCirclePivote;
+}

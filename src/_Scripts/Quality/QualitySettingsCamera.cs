@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Rendering.Universal;
+
+public class QualitySettingsCamera : MonoBehaviour
+{
+    UniversalAdditionalCameraData camURP;
+
+    void Start()
+    {
+    }
+}

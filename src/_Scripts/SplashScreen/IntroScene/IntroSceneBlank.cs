@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class IntroSceneBlank : MonoBehaviour
+{
+    void Start()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("IntroSceneXBOX");
+    }
+
+}
