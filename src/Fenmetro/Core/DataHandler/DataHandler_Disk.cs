@@ -8,7 +8,7 @@ public class DataHandler_Disk : DataHandler
     public string path = Application.dataPath + "\\MLP\\BaseSystem\\SaveDataHandler";
     public string fileName = "pruebaSave.dat";
 
-    public void GetData(System.Action<Dictionary<string, System.Object>> callback)
+    public override void GetData(System.Action<Dictionary<string, System.Object>> callback)
     {        
         if (File.Exists(path + "/" + fileName))
         {
@@ -36,7 +36,7 @@ public class DataHandler_Disk : DataHandler
         }
     }
 
-    public void SaveData(Dictionary<string, System.Object> data, System.Action onSaveDone)
+    public override void SaveData(Dictionary<string, System.Object> data, System.Action onSaveDone)
     {
         string jsonDB = MiniJSON.Json.Serialize(data);
         Debug.Log("SAVING data:::::::::::::::::: ");

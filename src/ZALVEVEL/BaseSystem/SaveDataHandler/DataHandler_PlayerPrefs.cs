@@ -11,7 +11,7 @@ public class DataHandler_PlayerPrefs : DataHandler
 		Debug.Log("READING data:::::::::::::::::: ");
 		Debug.Log(json);
 		Dictionary<string, object> data = new Dictionary<string, object>();
-		try { data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json); }
+		try { data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json) ?? data; }
 		catch (System.Exception e){ }
 
 		callback(data);
@@ -32,7 +32,7 @@ public class DataHandler_PlayerPrefs : DataHandler
 		int slot = GetSlot();
 		var json = PlayerPrefs.GetString("data_" + slot);
 		Dictionary<string, object> data = new Dictionary<string, object>();
-		try { data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json); }
+		try { data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json) ?? data; }
 		catch (System.Exception e) { }
 
 		return data;
@@ -46,7 +46,7 @@ public class DataHandler_PlayerPrefs : DataHandler
 	public override void ChangeSlot(int slot)
 	{
 		Dictionary<string, object> header = new Dictionary<string, object>();
-		try { header = (Dictionary<string, object>)MiniJSON.Json.Deserialize(PlayerPrefs.GetString("header")); }
+		try { header = (Dictionary<string, object>)MiniJSON.Json.Deserialize(PlayerPrefs.GetString("header")) ?? header; }
 		catch (System.Exception e) { }
 		MiniJSON.Json.Set(header, "slot", slot);
 		var test = MiniJSON.Json.Serialize(header);

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using Fenmetro.sceneManagement;
 
 public class BaseSystem : Fenmetro.Singleton<BaseSystem>
 {
@@ -9,7 +10,7 @@ public class BaseSystem : Fenmetro.Singleton<BaseSystem>
 
     public SceneLoadFader sceneLoadFader;
     public AsyncUtils asyncUtils;
-    public SaveDataHandler saveDataHandler;
+    public DataHandler saveDataHandler;
     public AudioClipChannels audioClipChannel;
     public PlayerInput[] inputs;
     public GameSession gameSession;

@@ -1,0 +1,4 @@
+public interface IHandles<T>
+{
+    void Handle(T args);
+}

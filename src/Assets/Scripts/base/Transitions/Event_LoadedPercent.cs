@@ -1,0 +1,4 @@
+public class Event_LoadedPercent : IEvent
+{
+    public float percent;
+}

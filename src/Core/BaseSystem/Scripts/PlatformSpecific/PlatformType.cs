@@ -1,0 +1,9 @@
+public enum PlatformType
+{
+    stadia,
+    steam,
+    nSwitch,
+    xbox,
+    ps,
+    def
+}

@@ -1,0 +1,6 @@
+using Fenmetro;
+
+[System.Serializable]
+public class PlatformTypeFunctionsArranger : EnumArranger<PlatformType, PlatformNativeFunctions>
+{
+}

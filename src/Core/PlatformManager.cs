@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Fenmetro.Platform
+{
+    public class PlatformManager : MonoBehaviour
+    {
+    }
+}

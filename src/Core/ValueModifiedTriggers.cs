@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Fenmetro
+{
+    public class ValueModifiedTriggers : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+public enum MinigamePJ
+{
+    Sunny,
+    Hitch,
+    Izzy,
+    Pipp,
+    Zipp,
+    Sprout
+}

@@ -1,0 +1,6 @@
+namespace Fenmetro {
+	public struct MINMAX {
+		public int min;
+		public int max;
+	}
+}

@@ -1,0 +1,84 @@
+// Stand-in for Unity's Application: data paths under one folder (UNITY_STANDIN_DATA, else a temporary folder), quitting and the log event.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        WindowsPlayer = 2,
+        LinuxPlayer = 13,
+        PS4 = 25,
+        XboxOne = 27,
+        Switch = 32,
+        Stadia = 34,
+        PS5 = 44
+    }
+
+    public enum SystemLanguage
+    {
+        English = 10,
+        French = 14,
+        German = 15,
+        Italian = 21,
+        Spanish = 34,
+        Unknown = 42
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+        public static event Action quitting;
+
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isFocused => true;
+        public static string version => "1.0";
+        public static string productName => "Game";
+        public static string companyName => "Fenmetro";
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+
+        static string Root
+        {
+            get
+            {
+                string root = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
+                if (string.IsNullOrEmpty(root))
+                {
+                    root = Path.Combine(Path.GetTempPath(), "unity-standin");
+                }
+                Directory.CreateDirectory(root);
+                return root;
+            }
+        }
+
+        public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(Root, "persistent")).FullName;
+        public static string dataPath => Directory.CreateDirectory(Path.Combine(Root, "data")).FullName;
+        public static string streamingAssetsPath => Directory.CreateDirectory(Path.Combine(Root, "data", "StreamingAssets")).FullName;
+        public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(Root, "cache")).FullName;
+
+        internal static void RaiseLog(string text, LogType type)
+        {
+            logMessageReceived?.Invoke(text, "", type);
+        }
+
+        public static void Quit()
+        {
+            Quit(0);
+        }
+
+        public static void Quit(int exitCode)
+        {
+            if (!StandIn.Engine.quitRequested)
+            {
+                StandIn.Engine.quitRequested = true;
+                quitting?.Invoke();
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for Unity's UnityEngine.Bounds: an axis-aligned box given by its centre and extents.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get => m_Center;
+            set => m_Center = value;
+        }
+
+        public Vector3 size
+        {
+            get => m_Extents * 2f;
+            set => m_Extents = value * 0.5f;
+        }
+
+        public Vector3 extents
+        {
+            get => m_Extents;
+            set => m_Extents = value;
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
+        }
+    }
+}

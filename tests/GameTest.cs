@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string dataFolder;
+
+        protected GameTest()
+        {
+            dataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", dataFolder);
+            StandIn.Engine.Reset();
+            PlayerPrefs.Reload();
+            I2.Loc.LocalizationManager.sourcePath = null;
+            ResetStatic(typeof(BaseSystem), "_initialized", false);
+            ResetStatic(typeof(Fenmetro.MainSystem), "_initialized", false);
+        }
+
+        static void ResetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+        }
+
+        protected static void Frames(int count, float seconds = 1f / 60f)
+        {
+            StandIn.Engine.Frames(count, seconds);
+        }
+
+        protected static void Seconds(float seconds)
+        {
+            StandIn.Engine.Frames(Mathf.CeilToInt(seconds * 60f), 1f / 60f);
+        }
+
+        public virtual void Dispose()
+        {
+            StandIn.Engine.Reset();
+            if (Directory.Exists(dataFolder))
+            {
+                Directory.Delete(dataFolder, true);
+            }
+        }
+    }
+}
