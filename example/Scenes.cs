@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Reflection;
 using Fenmetro;
 using Fenmetro.Platform;
 using Fenmetro.sceneManagement;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -65,7 +68,7 @@ namespace Example
             bs.asyncUtils = Add<AsyncUtils>(root, "AsyncUtils", false);
             bs.saveDataHandler = Add<DataHandler_PlayerPrefs>(root, "SaveDataHandler", false);
             bs.audioClipChannel = Add<AudioClipChannels>(root, "AudioClipChannels", false);
-            bs.inputs = new[] { Add<PlayerInput>(root, "Player1Input", false), Add<PlayerInput>(root, "Player2Input", false) };
+            bs.inputs = new[] { BuildPlayerInput(root, "Player1Input", 0, true), BuildPlayerInput(root, "Player2Input", 1, false) };
             bs.gameSession = Add<GameSession>(root, "GameSession", false);
             bs.gameSession.minigameSession = bs.gameSession.gameObject.AddComponent<MinigameSession>();
             bs.mlpInputs = Add<MLPInputs>(root, "MLPInputs", false);
@@ -92,12 +95,25 @@ namespace Example
             };
             bs.platformNativeManager = Add<PlatformNativeManager>(root, "PlatformNativeManager", false);
             bs.platformNativeManager.activeInPlatforms = new PlatformTypeFunctionsArranger();
-            bs.platformNativeManager.activeInPlatforms[PlatformType.steam] = Add<PlatformNativeFunctions>(bs.platformNativeManager.gameObject, "Steam", false);
+            bs.platformNativeManager.activeInPlatforms[PlatformType.steam] = Add<PlatformNativeFunctionsSteam>(bs.platformNativeManager.gameObject, "Steam", false);
             bs.platformNativeManager.canvasControllerDisconnected = Add<Canvas>(bs.platformNativeManager.gameObject, "ControllerDisconnectedCanvas", false).gameObject;
             bs.achievementManager = Add<AchievementManager>(root, "AchievementManager", false);
 
             root.SetActive(true);
             return bs;
+        }
+
+        static PlayerInput BuildPlayerInput(GameObject root, string name, int pad, bool keyboard)
+        {
+            PlayerInput playerInput = Add<PlayerInput>(root, name, false);
+            if (keyboard)
+            {
+                playerInput.inputs.Add(playerInput.gameObject.AddComponent<ConfigurableKeyboardInput>());
+            }
+            GamePadInput gamePadInput = playerInput.gameObject.AddComponent<GamePadInput>();
+            gamePadInput.index = pad;
+            playerInput.inputs.Add(gamePadInput);
+            return playerInput;
         }
 
         public static MainSystem BuildMainSystem()
@@ -123,6 +139,94 @@ namespace Example
 
             root.SetActive(true);
             return ms;
+        }
+    
+        public static T AddScreen<T>(GameObject parent, string name, MenuScreen parentScreen, bool active = true) where T : MenuScreen
+        {
+            T screen = Add<T>(parent, name, active);
+            screen.animator = screen.gameObject.AddComponent<Animator>();
+            screen.parent = parentScreen;
+            return screen;
+        }
+
+        static void AddAction(Selectables selectables, MLPAction action, UnityAction onAction)
+        {
+            FocusableAction focusableAction = selectables.gameObject.AddComponent<FocusableAction>();
+            focusableAction.focusable = selectables;
+            focusableAction.action = action;
+            focusableAction.onAction = new UnityEvent();
+            focusableAction.onAction.AddListener(onAction);
+        }
+
+        // A screen's Selectables with one entry per name (top to bottom), UP/DOWN walking them as the scene's FocusableActions do.
+        public static Selectables AddSelectables(Component owner, UnityAction onBack, params (string name, UnityAction onExecuted)[] entries)
+        {
+            Selectables selectables = Add<Selectables>(owner.gameObject, "Selectables");
+            selectables.gameObject.AddComponent<AudioSource>();
+            selectables.onBackClicked = new UnityEvent();
+            selectables.onPauseClicked = new UnityEvent();
+            if (onBack != null)
+            {
+                selectables.onBackClicked.AddListener(onBack);
+            }
+            var navigation = selectables.gameObject.AddComponent<SelectablesNavigation>();
+            navigation.selectables = selectables;
+            AddAction(selectables, MLPAction.UP, navigation.SelectUp);
+            AddAction(selectables, MLPAction.DOWN, navigation.SelectDown);
+            Selectable previous = null;
+            foreach (var entry in entries)
+            {
+                Selectable selectable = Add<Selectable>(selectables.gameObject, entry.name);
+                selectable.onExecuted = new UnityEvent();
+                selectable.onValueUp = new UnityEvent();
+                selectable.onValueDown = new UnityEvent();
+                selectable.onExecuted.AddListener(entry.onExecuted);
+                if (previous != null)
+                {
+                    previous.nextDown = selectable;
+                    selectable.nextUp = previous;
+                }
+                else
+                {
+                    selectables.current = selectable;
+                }
+                previous = selectable;
+            }
+            return selectables;
+        }
+
+        // The menu scene: its save data ("mlp"), the MenuScene root and its screens (main menu, settings).
+        public static MenuScene BuildMenuScene()
+        {
+            var root = new GameObject("MenuScene");
+            root.SetActive(false);
+            RootDataObject rootData = Add<RootDataObject>(root, "RootData");
+            rootData.onData = new UnityEvent();
+            DataObject mlpData = Add<DataObject>(root, "MlpData");
+            mlpData.parent = rootData;
+            mlpData.onData = new UnityEvent();
+            mlpData.keyValues = new DataKeyValue[0];
+            rootData.keyValues = new[] { new DataKeyValue { key = "mlp", dataObject = mlpData } };
+
+            MenuScene menuScene = root.AddComponent<MenuScene>();
+            menuScene.animator = root.AddComponent<Animator>();
+            menuScene.onPreviousMinigame = new UnityEvent();
+            menuScene.cameraAnimator = Add<Animator>(root, "MenuCamera");
+            menuScene.background = Add<Animator>(root, "Background");
+            menuScene.dataObject = mlpData;
+
+            MainMenu mainMenu = AddScreen<MainMenu>(root, "MainMenu", menuScene);
+            Set(mainMenu, "backButton", Add<Image>(mainMenu.gameObject, "BackButton").gameObject);
+            Set(mainMenu, "versionNumber", Add<Text>(mainMenu.gameObject, "VersionNumber"));
+            Set(mainMenu, "xboxUser", Add<MenuXboxUser>(mainMenu.gameObject, "XboxUser"));
+            SettingsMenu settingsMenu = AddScreen<SettingsMenu>(root, "SettingsMenu", mainMenu);
+            settingsMenu.menuScreensToDontShowBack = new List<MenuScreen>();
+            mainMenu.selectables = AddSelectables(mainMenu, null, ("Play", menuScene.PlayClicked), ("Settings", settingsMenu.SetAsCurrent));
+            settingsMenu.selectables = AddSelectables(settingsMenu, settingsMenu.Back, ("UnlockAll", settingsMenu.UnlockAllDBG), ("Exit", settingsMenu.ExitGame));
+            menuScene.current = mainMenu;
+
+            root.SetActive(true);
+            return menuScene;
         }
     }
 }

@@ -64,7 +64,7 @@ public class BuiltinProps : MonoBehaviour
         return rollerProps[0].activeSelf;
     }
 
-    public bool ToggleRollerblades(bool equipAnimation)
+    public bool ToggleRollerblades(bool equipAnimation = true)
     {
         bool toggle = !IsRollersEnabled();
 
@@ -72,7 +72,7 @@ public class BuiltinProps : MonoBehaviour
         return toggle;
     }
 
-    public void EnableRollerblades(bool enable, bool equipAnimation)
+    public void EnableRollerblades(bool enable = true, bool equipAnimation = false)
     {
         if (equipAnimation)
         {

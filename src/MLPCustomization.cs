@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class MLPCustomization : MonoBehaviour
 {
-    [HideInInspector]
+    [field: HideInInspector]
     public VanityItem[] equippedItems { get; private set; } = new VanityItem[4];
     [HideInInspector]
     public GameObject[] instantiatedModels = new GameObject[4];

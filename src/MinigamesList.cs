@@ -59,3 +59,50 @@ public class ListPivote : MonoBehaviour
         rectTransform.localPosition += dx * Vector3.right;
     }
 }
+
+public class MinigamesList : Focusable
+{
+    public ListPivote pivote;
+    public OneTwoPlayersMenu oneTwoPlayers;
+    public int index;
+
+    protected override void OnLeft(bool down)
+    {
+        if (down)
+        {
+            Move(-1);
+        }
+    }
+
+    protected override void OnRight(bool down)
+    {
+        if (down)
+        {
+            Move(1);
+        }
+    }
+
+    void Move(int direction)
+    {
+        index = Mathf.Clamp(index + direction, 0, pivote.elements.Count - 1);
+        pivote.to = -index * pivote.elementWidth;
+    }
+
+    protected override void OnSelect(bool down)
+    {
+        if (down && !pivote.elements[index].IsLocked())
+        {
+            GetComponentInParent<MinigamesMenu>().SetMinigameSelectedInfo();
+            Blur();
+            oneTwoPlayers.GetComponent<Animator>().SetBool("in", true);
+        }
+    }
+
+    protected override void OnBack(bool down)
+    {
+        if (down)
+        {
+            GetComponentInParent<MinigamesMenu>().Back();
+        }
+    }
+}

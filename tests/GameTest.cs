@@ -21,6 +21,15 @@ namespace Game.Tests
             I2.Loc.LocalizationManager.sourcePath = null;
             ResetStatic(typeof(BaseSystem), "_initialized", false);
             ResetStatic(typeof(Fenmetro.MainSystem), "_initialized", false);
+            while (UnityEngine.InputSystem.Gamepad.all.Count > 0)
+            {
+                UnityEngine.InputSystem.InputSystem.RemoveDevice(UnityEngine.InputSystem.Gamepad.all[0]);
+            }
+            if (UnityEngine.InputSystem.Keyboard.current != null)
+            {
+                UnityEngine.InputSystem.InputSystem.RemoveDevice(UnityEngine.InputSystem.Keyboard.current);
+            }
+            UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Keyboard>();
         }
 
         static void ResetStatic(Type type, string field, object value)

@@ -289,7 +289,7 @@ public class ConfigurableKeyboardInput : KeyboardInput
                     text = Keyboard.current.yKey.displayName;
                     break;
                 default:
-                    text = Keyboard.current.spaceKey.displayName;
+                    text = Keyboard.current[button].displayName;
                     break;
             }
 

@@ -81,11 +81,11 @@ namespace Fenmetro
                 //Set properties
                 if (isFloat)
                 {
-                    materialData.material.SetFloat(keyValueInitial.parameterKey, materialData.blendedFloat);
+                    materialData.material.SetFloat(keyValuesInitial[i].parameterKey, materialData.blendedFloat);
                 }
                 else if (isColor)
                 {
-                    materialData.material.SetColor(keyValueInitial.parameterKey, materialData.blendedColor);
+                    materialData.material.SetColor(keyValuesInitial[i].parameterKey, materialData.blendedColor);
                 }
                     
             }

@@ -45,6 +45,11 @@ namespace BansheeGz.BGSpline.Components
             return tangent;
         }
 
+        public Vector3 CalcPositionByClosestPoint(Vector3 point, bool skipSectionsOptimization = false, bool skipPointsOptimization = false)
+        {
+            return CalcPositionByClosestPoint(point, out _);
+        }
+
         public Vector3 CalcPositionByClosestPoint(Vector3 point, out float distance)
         {
             List<Vector3> line = Polyline();

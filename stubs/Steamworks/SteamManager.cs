@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamManager: starts the Steam API once and tells whether it is up.
+// Stand-in for Steamworks.NET's SteamManager: starts the Steam API once, tells whether it is up and shuts it down when destroyed.
 using Steamworks;
 using UnityEngine;
 
@@ -31,6 +31,10 @@ public class SteamManager : MonoBehaviour
         if (s_instance == this)
         {
             s_instance = null;
+            if (m_bInitialized)
+            {
+                SteamAPI.Shutdown();
+            }
         }
     }
 }

@@ -1,13 +1,26 @@
-// Stand-in for Steamworks.NET: answers as a Steam client that is not running (no user, nothing stored), and callbacks that the host may raise.
+// Stand-in for Steamworks.NET: answers as a Steam client that is not running (no user, nothing stored) unless the host sets SteamAPI.clientRunning, and callbacks that the host may raise while the API is up.
 using System.Collections.Generic;
 
 namespace Steamworks
 {
     public static class SteamAPI
     {
+        public static bool clientRunning;
+
+        internal static bool initialized;
+
+        internal static event System.Action onShutdown = () => { };
+
         public static bool Init()
         {
-            return false;
+            initialized = clientRunning;
+            return initialized;
+        }
+
+        public static void Shutdown()
+        {
+            initialized = false;
+            onShutdown();
         }
     }
 
@@ -48,6 +61,11 @@ namespace Steamworks
 
     public static class SteamUserStats
     {
+        public static bool SetAchievement(string pchName)
+        {
+            return SteamAPI.initialized;
+        }
+
         public static bool StoreStats()
         {
             return false;
@@ -65,6 +83,11 @@ namespace Steamworks
 
         static readonly List<Callback<T>> _registered = new List<Callback<T>>();
 
+        static Callback()
+        {
+            SteamAPI.onShutdown += _registered.Clear;
+        }
+
         readonly DispatchDelegate _func;
 
         Callback(DispatchDelegate func)
@@ -80,6 +103,10 @@ namespace Steamworks
 
         public static void Dispatch(T param)
         {
+            if (!SteamAPI.initialized)
+            {
+                return;
+            }
             foreach (Callback<T> callback in _registered.ToArray())
             {
                 callback._func(param);

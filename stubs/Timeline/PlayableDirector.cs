@@ -121,7 +121,7 @@ namespace UnityEngine.Playables
                     Timeline.TimelineClip clip = mixer.inputs[i]?.clip;
                     if (clip != null)
                     {
-                        mixer.weights[i] = t >= clip.start && t <= clip.end ? 1f : 0f;
+                        mixer.weights[i] = clip.Weight(t);
                         mixer.inputs[i].time = t - clip.start;
                     }
                 }

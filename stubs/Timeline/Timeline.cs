@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Timeline: a timeline asset of tracks holding clips, built into a playable graph of track mixers and clip playables.
+// Stand-in for Unity's UnityEngine.Timeline: a timeline asset of tracks holding clips (weighted by their blend in and out), built into a playable graph of track mixers and clip playables.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Playables;
@@ -45,7 +45,28 @@ namespace UnityEngine.Timeline
         public double duration;
         public PlayableAsset asset;
 
+        public double blendInDuration;
+        public double blendOutDuration;
+
         public double end => start + duration;
+
+        internal float Weight(double time)
+        {
+            if (time < start || time > end)
+            {
+                return 0f;
+            }
+            double weight = 1d;
+            if (blendInDuration > 0d && time < start + blendInDuration)
+            {
+                weight = (time - start) / blendInDuration;
+            }
+            if (blendOutDuration > 0d && time > end - blendOutDuration)
+            {
+                weight = Math.Min(weight, (end - time) / blendOutDuration);
+            }
+            return (float)weight;
+        }
     }
 
     public abstract class TrackAsset : PlayableAsset

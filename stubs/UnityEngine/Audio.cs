@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource, AudioClip and UnityEngine.Audio mixers: a source plays its clip for the clip's length (over pitch) in frame time; mixers keep their exposed values.
+// Stand-in for Unity's AudioSource, AudioClip and UnityEngine.Audio mixers: a source plays its clip for the clip's length (over pitch) in frame time and gives the spectrum of the clip's data at its time; mixers keep their exposed values.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -28,6 +28,16 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine
 {
+    public enum FFTWindow
+    {
+        Rectangular,
+        Triangle,
+        Hamming,
+        Hanning,
+        Blackman,
+        BlackmanHarris
+    }
+
     public sealed class AudioClip : Object
     {
         AudioClip()
@@ -42,6 +52,24 @@ namespace UnityEngine
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+        }
+
+        float[] _data;
+
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            _data = _data ?? new float[samples * channels];
+            System.Array.Copy(data, 0, _data, offsetSamples * channels, System.Math.Min(data.Length, _data.Length - offsetSamples * channels));
+            return true;
+        }
+
+        internal float Sample(int index, int channel, bool loop)
+        {
+            if (_data == null || samples == 0 || (!loop && index >= samples))
+            {
+                return 0f;
+            }
+            return _data[(index % samples) * channels + System.Math.Min(channel, channels - 1)];
         }
     }
 
@@ -151,6 +179,45 @@ namespace UnityEngine
                 return;
             }
             _oneShots.Add(clip.length);
+        }
+
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
+        {
+            System.Array.Clear(samples, 0, samples.Length);
+            if (!isPlaying || m_audioClip == null)
+            {
+                return;
+            }
+            int n = samples.Length * 2;
+            int start = (int)(_time * m_audioClip.frequency);
+            float[] input = new float[n];
+            double windowSum = 0;
+            for (int i = 0; i < n; i++)
+            {
+                double x = 2 * System.Math.PI * i / (n - 1);
+                double w = window == FFTWindow.Rectangular ? 1 : window == FFTWindow.Triangle ? 1 - System.Math.Abs(2.0 * i / (n - 1) - 1)
+                    : window == FFTWindow.Hamming ? 0.54 - 0.46 * System.Math.Cos(x) : window == FFTWindow.Hanning ? 0.5 - 0.5 * System.Math.Cos(x)
+                    : window == FFTWindow.Blackman ? 0.42 - 0.5 * System.Math.Cos(x) + 0.08 * System.Math.Cos(2 * x)
+                    : 0.35875 - 0.48829 * System.Math.Cos(x) + 0.14128 * System.Math.Cos(2 * x) - 0.01168 * System.Math.Cos(3 * x);
+                input[i] = (float)(m_audioClip.Sample(start + i, channel, m_Loop) * w * m_Volume);
+                windowSum += w;
+            }
+            double[] cos = new double[n], sin = new double[n];
+            for (int i = 0; i < n; i++)
+            {
+                cos[i] = System.Math.Cos(2 * System.Math.PI * i / n);
+                sin[i] = System.Math.Sin(2 * System.Math.PI * i / n);
+            }
+            for (int k = 0; k < samples.Length; k++)
+            {
+                double re = 0, im = 0;
+                for (int i = 0; i < n; i++)
+                {
+                    re += input[i] * cos[k * i % n];
+                    im -= input[i] * sin[k * i % n];
+                }
+                samples[k] = (float)(System.Math.Sqrt(re * re + im * im) / windowSum);
+            }
         }
 
         public void Stop()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Color: RGBA float colours, the named colours and blending the game uses.
+// Stand-in for Unity's UnityEngine.Color and Color32: RGBA float colours, the named colours and blending the game uses, and byte colours.
 using System;
 using System.Globalization;
 
@@ -87,6 +87,28 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+        }
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static implicit operator Color(Color32 c)
+        {
+            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
     }
 }

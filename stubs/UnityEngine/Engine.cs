@@ -36,6 +36,38 @@ namespace StandIn
         static readonly List<PendingDestroy> _destroys = new List<PendingDestroy>();
         static readonly Dictionary<(Type, string, int), MethodInfo> _messages = new Dictionary<(Type, string, int), MethodInfo>();
         static float _fixedAccumulator;
+        static readonly MainThreadContext _context = new MainThreadContext();
+
+        class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> _posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                _posted.Enqueue((d, state));
+            }
+
+            public void Run()
+            {
+                int count = _posted.Count;
+                while (count-- > 0 && _posted.TryDequeue(out var item))
+                {
+                    try
+                    {
+                        item.Item1(item.Item2);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+            }
+
+            public void Clear()
+            {
+                _posted.Clear();
+            }
+        }
 
         public static readonly Dictionary<string, Action> sceneContents = new Dictionary<string, Action>();
 
@@ -52,6 +84,7 @@ namespace StandIn
 
         public static void Frame(float seconds = 1f / 60f)
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(_context);
             Time.BeginFrame(seconds);
             _fixedAccumulator += Time.deltaTime;
             float frameDelta = Time.deltaTime;
@@ -65,6 +98,7 @@ namespace StandIn
             Time.deltaTime = frameDelta;
             RunStarts();
             Broadcast("Update");
+            _context.Run();
             RunInvokes();
             RunCoroutines(false);
             Broadcast("LateUpdate");
@@ -107,11 +141,14 @@ namespace StandIn
             _components.Clear();
             _coroutines.Clear();
             _destroys.Clear();
+            _context.Clear();
             sceneContents.Clear();
             quitRequested = false;
             _fixedAccumulator = 0f;
             Time.Reset();
+            UnityEngine.Random.InitState(0);
             SceneManager.Reset();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(_context);
         }
 
         static IEnumerable<GameObject> Hierarchy(GameObject root)
@@ -206,6 +243,13 @@ namespace StandIn
             }
             if (o is GameObject go)
             {
+                foreach (GameObject member in Hierarchy(go).ToList())
+                {
+                    foreach (Component c in member.components.ToArray())
+                    {
+                        Disable(c);
+                    }
+                }
                 foreach (Transform child in go.transform)
                 {
                     DestroyNow(child.gameObject);

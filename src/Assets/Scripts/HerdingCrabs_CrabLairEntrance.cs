@@ -57,7 +57,7 @@ public class CrabLairEntrance : MonoBehaviour
     void CrabEnter(GameObject gameObject, Collider other)
     {
         Crab crab = other.GetComponent<Crab>();
-        if (null != onCrabExit && null != crab)
+        if (null != onCrabSound && null != crab)
         {
             onCrabSound();
         }
@@ -95,6 +95,7 @@ public class CrabLairEntrance : MonoBehaviour
         if (null != entranceChildTrigger)
         {
             entranceChildTrigger.onTriggerEnter -= CharacterEnter;
+            entranceChildTrigger.onTriggerEnter -= CrabEnter;
             entranceChildTrigger.onTriggerEnter -= PumpkinEnter;
         }
 

@@ -19,7 +19,7 @@ public class Selectables : Focusable {
 
             if( null != current && !preventUnselect) {
                 current.Unselect();
-            } else {
+            } else if (null != current) {
                 current.Select(false);
             }
 

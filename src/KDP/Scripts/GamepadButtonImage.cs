@@ -18,11 +18,11 @@ using Fenmetro;
             Dictionary<GamepadAction, GamepadButtons> primaryConfig = new Dictionary<GamepadAction, GamepadButtons>();
             Dictionary<GamepadAction, GamepadButtons> secondaryConfig = new Dictionary<GamepadAction, GamepadButtons>();
             NonPersistentSingleton<BaseSystem>.Get().eventManager.Raise(new Event_GetGamepadButtonsMap(primaryConfig, secondaryConfig));
-            if(this.controlMap == ConfigurationControlMap.PRIMARY && primaryConfig.Keys.Count > 0)
+            if(this.controlMap == ConfigurationControlMap.Primary && primaryConfig.Keys.Count > 0)
             {
                 GamepadButtons button = primaryConfig[this.buttonAction];
                 this.SetCorrectButton(button);
-            }else if (this.controlMap == ConfigurationControlMap.SECONDARY && secondaryConfig.Keys.Count > 0)
+            }else if (this.controlMap == ConfigurationControlMap.Secondary && secondaryConfig.Keys.Count > 0)
             {
                 GamepadButtons button = secondaryConfig[this.buttonAction];
                 this.SetCorrectButton(button);
@@ -31,11 +31,11 @@ using Fenmetro;
 
     public void Handle(Event_GamepadRemapFinished args)
     {
-        if (this.controlMap == ConfigurationControlMap.PRIMARY)
+        if (this.controlMap == ConfigurationControlMap.Primary)
         {
             GamepadButtons button = args.primaryConfig[this.buttonAction];
             this.SetCorrectButton(button);
-        }else if (this.controlMap == ConfigurationControlMap.SECONDARY)
+        }else if (this.controlMap == ConfigurationControlMap.Secondary)
         {
             GamepadButtons button = args.secondaryConfig[this.buttonAction];
             this.SetCorrectButton(button);
@@ -45,7 +45,7 @@ using Fenmetro;
     void SetCorrectButton(GamepadButtons button)
         {
             GamepadButtons buttonUsingAction = button;
-            if(this.controlMap == ConfigurationControlMap.PRIMARY)
+            if(this.controlMap == ConfigurationControlMap.Primary)
             {
                 if(buttonUsingAction == GamepadButtons.J_UP || buttonUsingAction == GamepadButtons.J_DOWN || buttonUsingAction == GamepadButtons.J_LEFT || buttonUsingAction == GamepadButtons.J_RIGHT)
                 {

@@ -88,6 +88,6 @@ public class ComboProgression : MonoBehaviour
         [I2.Loc.TermsPopup]
         public string phrase;
         public int requiredHits;
-        public Color colorText = new Color(237, 55, 142, 255);
+        public Color colorText = new Color32(237, 55, 142, 255);
     }
 }

@@ -7,13 +7,13 @@ public class FashionCondition : ConditionObject
 
     public override bool CheckCondition(GameNode node)
     {
-        ZALVEVELCharacter character = node.GetCharacter();
+        MLPCharacter character = node.GetCharacter();
         if (!character)
         {
             return false;
         }
 
-        ZALVEVELCustomization customization = character.GetComponent<ZALVEVELCustomization>();
+        MLPCustomization customization = character.GetComponent<MLPCustomization>();
         return customization.HasItemEquipped(vanityItem);
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenmetro;
-using SaveGameData;
 using DG.Tweening;
 using TMPro;
 using I2.Loc;
@@ -14,11 +13,13 @@ public class ScorePhase : MinigamePhase
     private void OnEnable()
     {
         sequenceNode.onStepDone += LoadWinScene;
+        scoreScreen.onRepeatClicked += OnRepeatClicked;
     }
 
     private void OnDisable()
     {
         sequenceNode.onStepDone -= LoadWinScene;
+        scoreScreen.onRepeatClicked -= OnRepeatClicked;
     }
 
     protected virtual void OnRepeatClicked()

@@ -45,7 +45,7 @@ public class FashionShowCombo : MonoBehaviour
             input.UnregisterButtonEvent(MLPAction.INTERACT, OnInteract);
             input.UnregisterButtonEvent(MLPAction.JUMP, OnJump);
             input.UnregisterButtonEvent(MLPAction.EQUIPMENT, OnEquip);
-            input.RegisterAxisEvent(OnAxis);
+            input.UnregisterAxisEvent(OnAxis);
         }
 
         if (null != signalCombo)

@@ -5,7 +5,6 @@ using Fenmetro;
 using MiniJSON;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions.Must;
 
 [System.Serializable]
 public class TutorialStep

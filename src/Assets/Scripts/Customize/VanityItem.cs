@@ -3,6 +3,12 @@ using UnityEngine;
 [CreateAssetMenu(fileName = "VanityItem", menuName = "ScriptableObjects/VanityItem")]
 public class VanityItem : ScriptableObject
 {
+    public enum UnlockMethod
+    {
+        QUEST,
+        BITS
+    }
+
     public CustomizationSlot itemSlot;
     public GameObject itemPrefab;
     public HairMode hairMode;

@@ -1,3 +1,4 @@
+using Fenmetro;
 using UnityEngine;
 
 public class WaypointCharacterInput : MLPInput

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.SceneManagement;
-using Utils;
 
 public class LevelExploration : GameNode
 {
@@ -88,8 +87,9 @@ public class LevelExploration : GameNode
         character.input = playableScene.inputs[0];
     }
 
-    void Start()
+    IEnumerator Start()
     {
+        yield return new WaitUntil(() => character != null);
         var s = BaseSystem.Get();
         s.globalReferences.MainCamera.GetComponent<CinemachineBrain>().enabled = false;
 

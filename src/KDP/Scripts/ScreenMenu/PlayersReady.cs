@@ -1,5 +1,4 @@
 using UnityEngine;
-using MLP.Controls;
 using I2.Loc;
 using Fenmetro;
 

@@ -1,4 +1,3 @@
-using MissionCore;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "MagicMuralDecoration", menuName = "MLP/Unlockables/MagicMuralDecoration")]

@@ -383,7 +383,7 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
 
     void SetUpRound(ref HerdingCrabsRoundInfo info, bool firstRound = false)
     {
-        minigamePhase.setShotScreen.GoOut();
+        ((GameplayPhase)minigamePhase).setShotScreen.GoOut();
         occupiedPositions = HerdingMinigames_Positions.None;
         InstantiateExits();
         InstantiateBunnyHoles(ref info);
@@ -440,7 +440,7 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
 
     void OnChangingPhaseSequenceDone(GameNode questNode)
     {
-        minigamePhase.setShotScreen.GoIn(OnSetShotIn);
+        ((GameplayPhase)minigamePhase).setShotScreen.GoIn(OnSetShotIn);
         audioSource.PlayOneShot(transition);
     }
 

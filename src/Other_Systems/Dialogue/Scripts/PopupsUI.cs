@@ -28,7 +28,7 @@ public class PopupsUI : GameNode
         else if (!paused && popupAudio.audioSource.time > 0f)
             popupAudio.audioSource.Play();    
     }
-    public float Show(MessageObject messageObject)
+    public float Show(MessageObject messageObject = null)
     {
         CameraSet.instance?.SetCanvasCamera(GetComponent<Canvas>());
         popupHud.Show(messageObject);

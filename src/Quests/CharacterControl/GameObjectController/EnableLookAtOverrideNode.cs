@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using XNode;
 
 public class EnableLookAtOverrideNode : GameNode
 {

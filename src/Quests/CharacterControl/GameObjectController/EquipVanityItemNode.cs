@@ -6,7 +6,7 @@ public class EquipVanityItemNode : GameNode
 
     private void OnEnable()
     {
-        ZALVEVELCustomization customization = GetCharacter().GetComponent<ZALVEVELCustomization>();
+        MLPCustomization customization = GetCharacter().GetComponent<MLPCustomization>();
         customization.SetVanityItem(vanityItem, true);
         customization.dataObject.Save(null);
 

@@ -15,6 +15,7 @@ public class FindCluesNode : GameNode
 
     void OnEnable()
     {
+        count = 0;
         foreach (GameNode interactionNode in interactionNodes)
         {
             interactionNode.onStepDone += OnInteractionCompleted;

@@ -47,6 +47,11 @@ public class ElementsToZoneNode : GameNode
             element.onStepDone -= OnElementReachedZone;
         }
 
+        foreach (GameNode node in reactionNodes)
+        {
+            node.onStepDone -= DecreaseReactions;
+        }
+
         MissionScreen missionScreen = GetResource<MissionScreen>("");
         missionScreen.worldToGUIAnimationNode.onStepDone -= OnWorldToGUIDone;
 

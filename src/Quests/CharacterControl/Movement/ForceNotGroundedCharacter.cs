@@ -1,6 +1,5 @@
 using Fenmetro;
 using UnityEngine;
-using XNode;
 
 public class ForceNotGroundedCharacter : GameNode
 {
@@ -8,7 +7,7 @@ public class ForceNotGroundedCharacter : GameNode
 
     public void OnEnable()
     {
-        ZALVEVELCharacter character = GetCharacter();
+        MLPCharacter character = GetCharacter();
 
         if (!character.bodyController.grounded)
         {

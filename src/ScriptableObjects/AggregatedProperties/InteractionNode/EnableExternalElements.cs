@@ -1,5 +1,4 @@
 using UnityEngine;
-using XNode;
 
 public class EnableExternalElements: GameNode
 {

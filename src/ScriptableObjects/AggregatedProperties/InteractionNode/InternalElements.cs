@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using XNode;
 
 [CreateAssetMenu(fileName = "InternalElements", menuName = "ScriptableObjects/InternalElements",order = 41)]
 public class InternalElements : ScriptableObject

@@ -7,7 +7,7 @@ public struct DestinationPoint
     public Transform transform;
     public int priority;
 
-    public DestinationPoint(Transform transform, int priority)
+    public DestinationPoint(Transform transform, int priority = 0)
     {
         this.transform = transform;
         this.priority = priority;

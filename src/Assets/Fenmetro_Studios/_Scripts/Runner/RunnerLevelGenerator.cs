@@ -7,20 +7,6 @@ using System;
 using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 
-[Serializable]
-
-public class LevelRoad
-{
-    public AssetReference road;
-    public AssetReference trigger;
-    public AssetReference randomGraphicPieces;
-    public AssetReference upperPiece;
-    public AssetReference midPiece;
-    public AssetReference lowPiece;
-    public LevelRoadType roadType;    
-
-}
-
 public enum LevelRoadType
 {
     normal,
@@ -29,7 +15,14 @@ public enum LevelRoadType
     intersectionStart,
     intersectionEnd,
     end,
-    bunny
+    bunny,
+    first,
+    obstacle,
+    boost,
+    superBoost1,
+    superBoost2,
+    superBoostAll,
+    rightTurn
 }
 
 
@@ -221,7 +214,7 @@ public class RunnerLevelGenerator : MonoBehaviour
         {
             cam.Priority = 0;
         }
-        if (minigameCore.Mode == MinigameMode.Standard)
+        if (minigameCore.Mode == MinigamePlayersType.adventure)
         {
             introVirtualCamera.gameObject.SetActive(true);
             introVirtualCamera2P.gameObject.SetActive(false);
@@ -581,7 +574,7 @@ public class RunnerLevelGenerator : MonoBehaviour
         {
             enemyMovePointPos = enemyMovePoints.Count - 1;
         }
-        timerSpeedScenario = speedStartScenario;
+        timerSpeedScenario = 0;
         scenarioToMove.position = Vector3.zero;
         bPaused = true;
         lastRoad = null;

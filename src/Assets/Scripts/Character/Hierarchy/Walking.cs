@@ -98,7 +98,7 @@ namespace Character
 
             float currentSpeed = bodyAnimator.GetFloat("ForwardSpeed");
             float forwardSpeedAnim;
-            if (bodyAnimator.GetFloat("ForwardSpeed") < currentSpeed)
+            if (bodyVelocityOnGround.magnitude < currentSpeed)
             {
                 forwardSpeedAnim = Mathf.Lerp(currentSpeed, bodyVelocityOnGround.magnitude, 3.5f * Time.deltaTime);
             }

@@ -1,4 +1,3 @@
-using Lean.Pool;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "WalkingConfiguration", menuName = "ScriptableObjects/WalkingConfiguration", order = 20)]

@@ -51,7 +51,7 @@ namespace Fenmetro
             AudioSource[] musicAudioSources = audioManager.musicAudioSources;
             for (int i = 0; i < musicAudioSources.Length; i++)
             {
-                GameObject musicChannelObj = new GameObject("MusicChannel "+i);
+                GameObject musicChannelObj = musicAudioSources[i].gameObject;
                 var getAMpl = musicChannelObj.AddComponent<GetAverageAmplitude>();
                 getAMpl._audioSource = musicAudioSources[i];
             }

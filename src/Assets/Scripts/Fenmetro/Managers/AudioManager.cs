@@ -395,7 +395,7 @@ namespace Fenmetro
 
             if (_musicAudioSource[oldChannelIdx].clip == audioClip && _musicAudioSource[oldChannelIdx].isPlaying)
             {
-                return _musicAudioSource[newChannelIdx];
+                return _musicAudioSource[oldChannelIdx];
             }
 
             bool restoreLastClip = resumeLastTime && _musicAudioSource[newChannelIdx].clip == audioClip;

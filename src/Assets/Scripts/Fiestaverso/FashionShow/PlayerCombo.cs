@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using Fenmetro;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Events;

@@ -346,7 +346,7 @@ public class MagicMirror : GameNode
         var unlockedData = (Dictionary<string, object>)data["unlockableItems"];
         bool toSave = false;
 
-        for (int i = 0; i < vanityItemsList.vanityItems.Length; i++)
+        for (int i = 0; i < vanityItemsList.vanityItems.Count; i++)
         {
             var vanityItem = vanityItemsList.vanityItems[i];
             if (vanityItem.unlockMethod == VanityItem.UnlockMethod.BITS)

@@ -95,7 +95,7 @@ public class SetShotScreen : MonoBehaviour
     public void GoOut(System.Action action = null)
     {
         List<System.Action> temp = new List<System.Action>(fadeOutActions);
-        fadeInActions.Clear();
+        fadeOutActions.Clear();
         foreach (System.Action fade in temp)
         {
             fade();

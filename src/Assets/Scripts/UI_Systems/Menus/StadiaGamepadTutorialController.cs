@@ -54,7 +54,7 @@ public class StadiaGamepadTutorialController : StadiaTutorialController
         Dictionary<GamepadAction, GamepadButtons> arrows = new Dictionary<GamepadAction, GamepadButtons>();
 
         BaseSystem.Get().eventManager.Raise(new Event_GetGamepadButtonsMap(joystick, arrows));
-        if (controlMap == ConfigurationControlMap.arrows)
+        if (controlMap == ConfigurationControlMap.Primary)
         {
             SetCorrectButton(joystick[action]);
         }
@@ -67,7 +67,7 @@ public class StadiaGamepadTutorialController : StadiaTutorialController
     private void SetCorrectButton(GamepadButtons button)
     {
         GamepadButtons buttonToShow = button;
-        if (controlMap == ConfigurationControlMap.arrows)
+        if (controlMap == ConfigurationControlMap.Primary)
         {
             if (button == GamepadButtons.J_UP || button == GamepadButtons.J_DOWN || button == GamepadButtons.J_LEFT || button == GamepadButtons.J_RIGHT)
             {

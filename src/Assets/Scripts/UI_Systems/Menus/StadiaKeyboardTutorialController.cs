@@ -66,7 +66,7 @@ public class StadiaKeyboardTutorialController : StadiaTutorialController
         Dictionary<GamepadAction, Key> joystick = new Dictionary<GamepadAction, Key>();
         Dictionary<GamepadAction, Key> arrows = new Dictionary<GamepadAction, Key>();
 
-        if (controlMap == ConfigurationControlMap.arrows)
+        if (controlMap == ConfigurationControlMap.Primary)
         {
 
             SetCorrectButton(joystick);

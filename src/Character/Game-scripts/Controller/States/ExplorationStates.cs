@@ -80,12 +80,12 @@ namespace Character
             return character;
         }
 
-        public void Idle()
+        public override void Idle()
         {
             SetCurrrent(idling);
         }
 
-        public void Walk()
+        public override void Walk()
         {
             SetCurrrent(walking);
         }
@@ -120,7 +120,7 @@ namespace Character
             SetCurrrent(kicking);
         }
 
-        public void Wait(Action startTaskCallback)
+        public override void Wait(Action startTaskCallback)
         {
             waiting.waitingTask = startTaskCallback;
             if (waiting != current)
@@ -133,7 +133,7 @@ namespace Character
             }
         }
 
-        public void Wait()
+        public override void Wait()
         {
             if (waiting != current)
             {
@@ -141,7 +141,7 @@ namespace Character
             }
         }
 
-        public void Alicorn(Action startTaskCallback, AlicorningMode mode)
+        public override void Alicorn(Action startTaskCallback, AlicorningMode mode)
         {
             alicorning.mode = mode;
             alicorning.waitingTask = startTaskCallback;
@@ -156,7 +156,7 @@ namespace Character
             }
         }
 
-        public void Reposition(Transform destination, Action onRepositionDone)
+        public override void Reposition(Transform destination, Action onRepositionDone)
         {
             repositioning.destination = destination;
             repositioning.onRepositionDone = onRepositionDone;

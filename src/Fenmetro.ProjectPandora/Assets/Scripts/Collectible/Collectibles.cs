@@ -58,6 +58,7 @@ public class Collectibles : MonoBehaviour
             foreach (var col in collectibles)
             {
                 col.gameObject.SetActive(true);
+                col.onCollected -= OnCollected;
                 col.onCollected += OnCollected;
             }
             total = positions.Count;
@@ -93,5 +94,6 @@ public class Collectibles : MonoBehaviour
         {
             Destroy(col.gameObject);
         }
+        collectibles.Clear();
     }
 }

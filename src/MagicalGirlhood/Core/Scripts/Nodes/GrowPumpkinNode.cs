@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Playables;
-using Yarn.Unity;
 
 public class GrowPumpkinNode : GameNode
 {

@@ -1,4 +1,3 @@
-using MagicalGirlhood;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 

@@ -2,7 +2,6 @@ using Cinemachine;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Playables;
-using Yarn.Unity;
 
 public class PickUpPumpkinNode : GameNode
 {

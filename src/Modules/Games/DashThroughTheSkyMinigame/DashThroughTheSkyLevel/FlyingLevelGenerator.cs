@@ -684,7 +684,7 @@ public class FlyingLevelGenerator : MonoBehaviour
                 trigger2.transform.position = pos;
                 trigger2.transform.rotation = Quaternion.identity;
 
-                levelTriggers1.Add(trigger2);
+                levelTriggers2.Add(trigger2);
             }
         }
 

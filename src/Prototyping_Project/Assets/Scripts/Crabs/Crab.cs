@@ -149,6 +149,8 @@ public class Crab : MonoBehaviour, IHandles<CrabExitedTheLevel>, IHandles<CrabLe
             crabRenderer.material = normalCrab;
             transform.localScale = Vector3.one * 1.3f;
         }
+        FSM.Register(new CrabRoamState(RoamState, agent, body, InitialRoam, RoamUpdate, roamSpeed * speedModifier));
+        FSM.Register(new CrabFollowState(FollowState, agent, body, Follow, KeepTheFollowChain, followSpeed * speedModifier));
         agent.Warp(pos);
         FSM.BlockStateChange(false);
         FSM.ChangeState(RoamState);
@@ -306,7 +308,7 @@ public class Crab : MonoBehaviour, IHandles<CrabExitedTheLevel>, IHandles<CrabLe
 
     public void Handle(CrabLeftTheChain args)
     {
-        if (args.crab == crabThatIsFollowing)
+        if (args.crab == crabThatIsFollowing && args.crab.crabThatIsFollowing != null)
         {
             SetFollower(args.crab.crabThatIsFollowing, true, playerIndex);
         }
@@ -359,7 +361,7 @@ public class Crab : MonoBehaviour, IHandles<CrabExitedTheLevel>, IHandles<CrabLe
         transform.position = new Vector3(pos.x, pos.y - .05f, pos.z);
 
         crabAnimController.DigIn();
-        burrowingInThisMud.PlaySound(isIn: true);
+        burrowingInThisMud.PlaySound(crabDigginIn: true);
         yield return null;
     }
 
@@ -376,7 +378,7 @@ public class Crab : MonoBehaviour, IHandles<CrabExitedTheLevel>, IHandles<CrabLe
 
         crabAnimController.AddEventToAnimation("ChangeToRoam", ExitMud, false);
         crabAnimController.DigOut();
-        burrowingInThisMud.PlaySound(isIn: false);
+        burrowingInThisMud.PlaySound(crabDigginIn: false);
     }
 
     void ExitMud()
@@ -540,12 +542,14 @@ public class Crab : MonoBehaviour, IHandles<CrabExitedTheLevel>, IHandles<CrabLe
     void OnEnable()
     {
         baseSystem.eventManager.Register<CrabExitedTheLevel>(Handle);
+        baseSystem.eventManager.Register<CrabLeftTheChain>(Handle);
     }
 
     void OnDisable()
     {
         baseSystem.eventManager.Raise(new CrabExitedTheLevel(this));
         baseSystem.eventManager.Unregister<CrabExitedTheLevel>(Handle);
+        baseSystem.eventManager.Unregister<CrabLeftTheChain>(Handle);
     }
 
     void OnDrawGizmos()

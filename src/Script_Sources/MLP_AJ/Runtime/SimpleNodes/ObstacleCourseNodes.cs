@@ -56,6 +56,10 @@ public class ObstacleCourseGameNode : GameNode
 
     public virtual void DismantleScene()
     {
+        foreach (var element in configuration.collectiblesParent.GetComponentsInChildren<FollowingCollectible>(true))
+        {
+            element.onCollected -= OnElementCollected;
+        }
         configuration.ToggleObjects(true);
         configuration.collectiblesParent.gameObject.SetActive(false);
         configuration.collectiblesParent.onAllCollected -= OnAllCollected;
@@ -102,8 +106,13 @@ public class ObstacleCourseGameNode : GameNode
         var elements = configuration.collectiblesParent.GetComponentsInChildren<FollowingCollectible>();
         foreach (var element in elements)
         {
-            element.onCollected += () => missionScreen.OnElementPicked(configuration.missionData as ElementCountMissionScreenData);
+            element.onCollected += OnElementCollected;
         }
+    }
+
+    void OnElementCollected()
+    {
+        missionScreen.OnElementPicked(configuration.missionData as ElementCountMissionScreenData);
     }
 
     private void Update()
@@ -122,7 +131,7 @@ public class ObstacleCourseGameNode : GameNode
     #endregion
     public override void ResetNode(bool active = true)
     {
-        if (isActiveAndEnabled & active) SetupScene(); 
+        gameObject.SetActive(false);
         base.ResetNode(active);
         timeOutNode.ResetNode(false);
         completionNode.ResetNode(false);

@@ -1,4 +1,5 @@
 using Cinemachine;
+using Fenmetro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

@@ -1,3 +1,4 @@
+using Fenmetro;
 using UnityEngine;
 using UnityEngine.Playables;
 

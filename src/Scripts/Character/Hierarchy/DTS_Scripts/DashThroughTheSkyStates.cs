@@ -24,7 +24,7 @@ namespace Character {
             return character;
         }
         
-        public void Wait(System.Action startTaskCallback)
+        public override void Wait(System.Action startTaskCallback)
         {
             waiting.waitingTask = startTaskCallback;
             SetCurrrent(waiting);

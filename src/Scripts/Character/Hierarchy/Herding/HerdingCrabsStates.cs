@@ -46,12 +46,12 @@ namespace Character {
             return character;
         }
 
-        public void Idle()
+        public override void Idle()
         {
             SetCurrrent(idling);
         }
 
-        public void Walk()
+        public override void Walk()
         {
             SetCurrrent(walking);
         }
@@ -71,7 +71,7 @@ namespace Character {
             SetCurrrent(walking);
         }
         
-        public void Wait(System.Action startTaskCallback)
+        public override void Wait(System.Action startTaskCallback)
         {
             waiting.waitingTask = startTaskCallback;
             SetCurrrent(waiting);

@@ -27,6 +27,8 @@ public class SpawnMagicBitsNode : GameNode, IHandles<Event_MagicBitCollected>
 
     private void OnEnable()
     {        
+        canEnd = false;
+        eventRegistered = false;
         followingObject = GetCharacter().GetComponent<Rigidbody>();
         playerColliders = GetCharacter().bodyController.spineCollider.GetComponentsInChildren<Collider>();
         SpawnMagicBits();
@@ -75,7 +77,7 @@ public class SpawnMagicBitsNode : GameNode, IHandles<Event_MagicBitCollected>
             Vector3 upForce = Random.Range(minUpVelocity, maxUpVelocity) * Vector3.up;
             Vector3 horizontalForce = Random.Range(minPlanarSpeed, maxPlanarSpeed) * horizontalDirVector;
             // character speed offset force
-            Vector3 planarCharacterSpeed = Vector3.ProjectOnPlane(Vector3.zero, Vector3.up);
+            Vector3 planarCharacterSpeed = Vector3.ProjectOnPlane(followingObject.velocity, Vector3.up);
 
             magicBit.Body.velocity = horizontalForce + upForce + characterSpeedMultiplier * planarCharacterSpeed;
             magicBit.Body.angularVelocity = 5 * (Random.Range(-1f, 1f) * Vector3.up +

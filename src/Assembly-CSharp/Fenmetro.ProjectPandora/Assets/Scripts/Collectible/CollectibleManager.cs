@@ -224,7 +224,7 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
             var value = code.IndexOf(allCollectiblesStatus[index]);
 
             int newValue = status ? value | (1 << (codeBitSize - 1 - bit))
-                                    : value ^ (1 << (codeBitSize - 1 - bit));
+                                    : value & ~(1 << (codeBitSize - 1 - bit));
 
 
             StringBuilder modifiedString = new StringBuilder(allCollectiblesStatus);
@@ -265,7 +265,7 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
             var value = code.IndexOf(allCollectiblesStatus[index]);
 
             int newValue = status ? value | (1 << (codeBitSize - 1 - bit))
-                                    : value ^ (1 << (codeBitSize - 1 - bit));
+                                    : value & ~(1 << (codeBitSize - 1 - bit));
 
             StringBuilder modifiedString = new StringBuilder(allCollectiblesStatus);
             modifiedString[index] = code[newValue];
@@ -304,7 +304,7 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
             var value = code.IndexOf(allCollectiblesStatus[index]);
 
             int newValue = status ? value | (1 << (codeBitSize - 1 - bit))
-                                    : value ^ (1 << (codeBitSize - 1 - bit));
+                                    : value & ~(1 << (codeBitSize - 1 - bit));
 
             StringBuilder modifiedString = new StringBuilder(allCollectiblesStatus);
             modifiedString[index] = code[newValue];
@@ -344,7 +344,7 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
             var value = code.IndexOf(allCollectiblesStatus[index]);
 
             int newValue = status ? value | (1 << (codeBitSize - 1 - bit))
-                                    : value ^ (1 << (codeBitSize - 1 - bit));
+                                    : value & ~(1 << (codeBitSize - 1 - bit));
 
             StringBuilder modifiedString = new StringBuilder(allCollectiblesStatus);
             modifiedString[index] = code[newValue];
@@ -380,6 +380,7 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
     public void UpdateCurrentBits()
     {
         currentBitsCollected += 1;
+        onCollected(currentBitsCollected);
 
         NonPersistentSingleton<BaseSystem>.Get().eventManager.Raise(magicBitCollectedEvent);
         MagicBitSound();
@@ -436,9 +437,9 @@ public class CollectibleManager : MonoBehaviour, IHandles<Event_MagicBitCollecte
     {
         allCollectiblesStatus = "...";
 
-        Debug.Log("CollectibleStatus After: " + allCollectiblesStatus);
-        UpdateMagicBitsStatus(0, true);
         Debug.Log("CollectibleStatus Before: " + allCollectiblesStatus);
+        UpdateMagicBitsStatus(0, true);
+        Debug.Log("CollectibleStatus After: " + allCollectiblesStatus);
     }
 
     [ContextMenu("TESTSetAllCollectiblesStatus")]

@@ -474,7 +474,7 @@ public class Runner1MiniGame : MinigameCore<Score>
                     audioSource.PlayOneShot(correctAudioClip[UnityEngine.Random.Range(0, correctAudioClip.Count)]);
                 }
                 states.racing.Boost(GetPlayerPos(nPlayer));
-                int movePointPos = runnerLevelGenerator.GetCharacterMovePointPos(i);
+                int movePointPos = runnerLevelGenerator.GetCharacterMovePointPos(i - 1);
                 runnerTrails.PositionParticlesSet(movePointPos);
 
                 break;
@@ -503,7 +503,7 @@ public class Runner1MiniGame : MinigameCore<Score>
                 Character.RunnerStates states = character.GetComponent<MLPCharacter>().bodyController.states as Character.RunnerStates;
                 runnerLevelGenerator.MoveCharacterFromTrigger(i, states.racing, triggerAdd);
                 RunnerSunnyTrails runnerTrails = character.GetComponent<RunnerSunnyTrails>();
-                int movePointPos = runnerLevelGenerator.GetCharacterMovePointPos(i);
+                int movePointPos = runnerLevelGenerator.GetCharacterMovePointPos(i - 1);
                 runnerTrails.PositionParticlesSet(movePointPos);
                 runnerTrails.ThrowObstacleParticles(triggerObject.transform);
                 states.racing.Crash();

@@ -16,6 +16,15 @@ public class GoCountDownNode : GameNode
         }
     }
 
+    void OnDisable()
+    {
+        GoCountDown gCountDown = GetResource<GoCountDown>("");
+        if(gCountDown != null)
+        {
+            gCountDown.OnCountdownFinished -= OnCountdownFinished;
+        }
+    }
+
     void OnCountdownFinished() 
     {
         onStepDone(this);

@@ -1,5 +1,4 @@
 using MiniJSON;
-using Zendara;
 
 public class UnlockMagicMirrorNode : GameNode
 {

@@ -52,5 +52,6 @@ public class WaitAndSpeakNode : GameNode
         messageSequenceQuestNode.gameObject.SetActive(false);
         shotCamera.gameObject.SetActive(false);
         GetCharacter().bodyController.states.Idle();
+        onStepDone(this);
     }
 }

@@ -7,11 +7,14 @@ public class WaitForUniqueInputNode : GameNode
     public int playerIndex = 0;
     private PlayerInput input;
     private bool done = false;
+    private bool reported;
 
     private void OnEnable()
     {
         BaseSystem baseSystem = NonPersistentSingleton<BaseSystem>.Get();
         input = baseSystem.inputs[playerIndex];
+        done = false;
+        reported = false;
 
         if (requiredInput.Count > 0)
         {
@@ -33,7 +36,11 @@ public class WaitForUniqueInputNode : GameNode
     {
         if(done)
         {
-            onStepDone(this);
+            if (!reported)
+            {
+                reported = true;
+                onStepDone(this);
+            }
         }
         else
         {

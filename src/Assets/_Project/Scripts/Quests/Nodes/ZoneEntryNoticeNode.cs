@@ -20,7 +20,6 @@ public class ZoneEntryNoticeNode : GameNode
     private void Awake()
     {
         levelUI = GetResource<LevelUI>("");
-        levelUI.OnShow += OnLevelUIShow;
     }
 
     private void Start()
@@ -28,6 +27,7 @@ public class ZoneEntryNoticeNode : GameNode
         if (null == levelUI)
             return;
 
+        levelUI.OnShow += OnLevelUIShow;
         Invoke("StartTween", startDelay);
     }
 

@@ -102,6 +102,7 @@ public class MagicBitsReward_2 : MonoBehaviour
             {
                 game.eventManager.Unregister<Event_MagicBitCollected>(Handle);
             }
+            eventRegistered = false;
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Yarn.Unity;
 
 public class InteractableTree : MonoBehaviour, IHandles<MagicBitsLoaded>
 {

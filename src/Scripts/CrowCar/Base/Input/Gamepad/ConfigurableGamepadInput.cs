@@ -270,12 +270,14 @@ public class ConfigurableGamepadInput : GamePadInput, IHandles<Event_GetGamepadB
             {
                 prevButton = primaryConfiguration.currentConfig[action];
                 
-                RemapAction(controlMap, primaryConfiguration.currentConfig.FirstOrDefault(t => t.Value == button).Key, prevButton, false);
+                if (primaryConfiguration.currentConfig.ContainsValue(button))
+                    RemapAction(controlMap, primaryConfiguration.currentConfig.FirstOrDefault(t => t.Value == button).Key, prevButton, false);
             }
             else
             {
                 prevButton = secondaryConfiguration.currentConfig[action];
-                RemapAction(controlMap, secondaryConfiguration.currentConfig.FirstOrDefault(t => t.Value == button).Key, prevButton, false);
+                if (secondaryConfiguration.currentConfig.ContainsValue(button))
+                    RemapAction(controlMap, secondaryConfiguration.currentConfig.FirstOrDefault(t => t.Value == button).Key, prevButton, false);
             }
         }
         

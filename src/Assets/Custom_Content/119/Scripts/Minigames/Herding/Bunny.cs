@@ -208,7 +208,7 @@ public class Bunny : MonoBehaviour
             {
                 point = GetRandomPositionInTorus(transform.parent.position, ringRadius, wallRadius);
                 tries++;
-            } while (Vector3.Distance(transform.position, point) > movementDistance && (Vector3.Distance(transform.position, point) < 1f && tries <= 20));
+            } while ((Vector3.Distance(transform.position, point) > movementDistance || Vector3.Distance(transform.position, point) < 1f) && tries <= 20);
 
             SetAgentDestination(point, -1);
         }
@@ -270,7 +270,7 @@ public class Bunny : MonoBehaviour
             while (currentTime < maxTime)
             {
                 transform.position = Vector3.Lerp(originalPosition, hole.transform.position, currentTime / maxTime);
-                transform.forward = Vector3.Lerp(originalPosition, hole.transform.position - originalPosition, 2 * (currentTime / maxTime));
+                transform.forward = Vector3.Lerp(transform.forward, hole.transform.position - originalPosition, 2 * (currentTime / maxTime));
                 currentTime += Time.deltaTime;
                 yield return null;
             }

@@ -12,7 +12,7 @@ public class BunnyMud : MonoBehaviour
             if (newSunny != null)
             {
                 this.sunny = newSunny;
-                newSunny.bodyController.states.walking.ApplySpeedMultiplier(speedMultiplier);
+                (newSunny.bodyController.states as Character.HerdingBunniesStates).walking.ApplySpeedMultiplier(speedMultiplier);
                 newSunny.bodyController.body.velocity = newSunny.bodyController.body.velocity * speedMultiplier;
             }
         }
@@ -23,7 +23,7 @@ public class BunnyMud : MonoBehaviour
         var newSunny = other.GetComponent<MLPCharacter>();
         if(newSunny != null && other.isTrigger)
         {
-            newSunny.bodyController.states.walking.ApplySpeedMultiplier(1);
+            (newSunny.bodyController.states as Character.HerdingBunniesStates).walking.ApplySpeedMultiplier(1);
             sunny = null;
         }
     }
@@ -32,7 +32,7 @@ public class BunnyMud : MonoBehaviour
     {
         if (sunny != null)
         {
-            sunny.bodyController.states.walking.ApplySpeedMultiplier(1);
+            (sunny.bodyController.states as Character.HerdingBunniesStates).walking.ApplySpeedMultiplier(1);
         }
     }
 }

@@ -144,7 +144,7 @@ public class DashThroughTheSkyMiniGame : MinigameCore<Score>
 
         gui.SetGameMode(Mode, lpjs);
         gui.SetScore(0, Scores[0].Value);
-        gui.SetScore(1, Scores[0].Value);
+        gui.SetScore(1, Scores[1].Value);
         gui.SetTimer((int)gameDuration);
         gui.InitializeTimerAnimation((int)gameDuration, true);
         gui.ResumeTimer();
@@ -246,7 +246,7 @@ public class DashThroughTheSkyMiniGame : MinigameCore<Score>
 
             }
 
-            Scores[0].Value = 0;
+            Scores[1].Value = 0;
         }
 
         flyingStarted = true;
@@ -411,7 +411,7 @@ public class DashThroughTheSkyMiniGame : MinigameCore<Score>
                     .relatedObject.GetComponent<Rainbow>()
                     .Collect();
 
-                Transform movePoint = flyingLevelGenerator.GetCharacterMovePointPos(index);
+                int movePoint = flyingLevelGenerator.GetCharacterMovePointPos(index);
 
                 flyingLevelGenerator.ShakeCam(index, shakeBoost, addTimer);
                 return;
@@ -431,7 +431,7 @@ public class DashThroughTheSkyMiniGame : MinigameCore<Score>
                 flyingLevelGenerator.ResetCustomSpeed(index, timeObstacleStop, true);
 
                 RunnerSunnyTrails runner = character.GetComponent<RunnerSunnyTrails>();
-                Transform movePoint = flyingLevelGenerator.GetCharacterMovePointPos(index);
+                int movePoint = flyingLevelGenerator.GetCharacterMovePointPos(index);
 
                 runner.ThrowObstacleParticles(triggerObject.transform);
                 bodyState.flying.Crash();

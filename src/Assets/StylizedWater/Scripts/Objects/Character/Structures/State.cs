@@ -48,5 +48,29 @@ namespace Character
         public virtual void CollisionStay(Collision collision)
         {
         }
+
+        public virtual void Idle()
+        {
+        }
+
+        public virtual void Walk()
+        {
+        }
+
+        public virtual void Wait()
+        {
+        }
+
+        public virtual void Wait(System.Action startTaskCallback)
+        {
+        }
+
+        public virtual void Alicorn(System.Action startTaskCallback, AlicorningMode mode)
+        {
+        }
+
+        public virtual void Reposition(Transform destination, System.Action onRepositionDone)
+        {
+        }
     }
 }

@@ -1,4 +1,3 @@
-using CINEMATOGRAPHER;
 using UnityEngine;
 
 public class CameraMessageOptionsNode : GameNode

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.ResourceManagement.ResourceProviders;
 
 public class NPCAnimatorParameterNode : GameNode
 {

@@ -47,6 +47,11 @@ public class PickElementsQuestNode : GameNode
             pickTriggerNode.onStepDone -= OnPicked;
         }
 
+        foreach (GameNode reactionNode in reactionNodes)
+        {
+            reactionNode.onStepDone -= DecreaseReactions;
+        }
+
         MissionScreen missionScreen = GetResource<MissionScreen>();
         missionScreen.worldToGUIAnimationNode.onStepDone -= OnWorldToGUIDone;
     }

@@ -15,6 +15,7 @@ public class PlaySoundNode : GameNode
     void OnEnable()
     {
         jobDone = false;
+        time = 0f;
 
         NonPersistentSingleton<BaseSystem>.Get().asyncUtils.DelayedAction(() =>
         {

@@ -74,7 +74,7 @@ public class BunnyUsingHole : Character.State
 
         if (timeToEnterHole == 0f)
         {
-            transform.position = bunnyHole.transform.position;
+            bunny.transform.position = bunnyHole.transform.position;
             yield return null;
         }
         else

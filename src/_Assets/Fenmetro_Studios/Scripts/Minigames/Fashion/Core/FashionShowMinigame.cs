@@ -121,10 +121,10 @@ public class FashionShowMinigame : MinigameCore<FashionShowScore> {
         }
 
         gui.SetGameMode(Mode, players);
+        configuration.gameTime = audioSource.clip.length - 0.75f;
         gui.timer.InitializeTimerAnimation((int)configuration.gameTime, true);
 
         fashionShowRewarding.ResetRewards();
-        configuration.gameTime = audioSource.clip.length - 0.75f;
 
         for (int i = 0; i < playerCombos.Count; i++) {
             var combo = playerCombos[i];

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ExcludedRoadType
+{
+    public int numRoads;
+    public LevelRoadType roadType;
+}

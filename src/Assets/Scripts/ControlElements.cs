@@ -1,0 +1,12 @@
+public enum ControlElements
+{
+    joystick,
+    jump,
+    interact,
+    select,
+    back,
+    pause,
+    menuLeft,
+    menuRight,
+    equipment
+}

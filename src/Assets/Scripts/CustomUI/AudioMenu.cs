@@ -1,0 +1,4 @@
+public class AudioMenu : OptionsMenu
+{
+    public DataObject dataObject;
+}

@@ -1,0 +1,11 @@
+public enum TutorialControlEnum
+{
+    idle,
+    interact,
+    jump,
+    rollerblades,
+    leftButton,
+    joystick,
+    select,
+    back
+}

@@ -1,0 +1,6 @@
+public enum VibrationType
+{
+    hit,
+    kick,
+    magic
+}

@@ -1,0 +1,5 @@
+public enum LookAtTargetType
+{
+    CHARACTER,
+    ENVIRONMENTAL
+}

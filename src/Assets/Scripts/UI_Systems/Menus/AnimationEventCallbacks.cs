@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AnimationEventCallbacks : MonoBehaviour
+{
+    public Animator animator;
+}

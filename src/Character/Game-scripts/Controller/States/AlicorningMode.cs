@@ -1,0 +1,8 @@
+namespace Character
+{
+    public enum AlicorningMode
+    {
+        EARTH,
+        UNICYCLING
+    }
+}

@@ -1,0 +1,21 @@
+public enum GamepadAction
+{
+    up,
+    down,
+    left,
+    right,
+    jump,
+    interact,
+    select,
+    back,
+    pause,
+    menuLeft,
+    menuRight,
+    deleteItem,
+    equipment,
+    changeAccount,
+    up2,
+    down2,
+    left2,
+    right2
+}

@@ -1,0 +1,7 @@
+public enum CustomizationSlot
+{
+    HEAD,
+    GLASSES,
+    NECK,
+    BODY
+}

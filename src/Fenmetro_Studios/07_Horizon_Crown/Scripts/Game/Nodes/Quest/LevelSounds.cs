@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelSounds : MonoBehaviour
+{
+    public RandomAudioClip pickSounds;
+}

@@ -1,0 +1,4 @@
+public interface IReward
+{
+    void GetReward(RewardNode node);
+}

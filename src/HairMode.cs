@@ -1,0 +1,6 @@
+public enum HairMode
+{
+    NONE,
+    HIDE,
+    BLEND
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct PackData
+{
+    public MLPAction action;
+}

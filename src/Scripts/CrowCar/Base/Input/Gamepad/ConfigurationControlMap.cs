@@ -1,0 +1,5 @@
+public enum ConfigurationControlMap
+{
+    Primary,
+    Secondary
+}

@@ -1,0 +1,5 @@
+public enum MinigameMultiplayerType
+{
+    cooperative,
+    versus
+}

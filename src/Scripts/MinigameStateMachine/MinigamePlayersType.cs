@@ -1,0 +1,6 @@
+public enum MinigamePlayersType
+{
+    adventure,
+    multiplayer,
+    singlePlayer
+}

@@ -1,0 +1,8 @@
+public enum MinigamesTypes
+{
+    HerdingBunnies,
+    HerdingCrabs,
+    DashThroughTheSky,
+    Runner,
+    FashionShow
+}

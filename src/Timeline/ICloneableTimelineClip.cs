@@ -1,0 +1,7 @@
+namespace Fenmetro
+{
+    public interface ICloneableTimelineClip
+    {
+        void CloneTimeLineClip(ICloneableTimelineClip cloneableTimelineClip);
+    }
+}
