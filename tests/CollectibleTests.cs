@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     public class CollectibleTests : GameTest
     {
-        class Zone
+        internal class Zone
         {
             public GameObject level;
             public LevelExploration exploration;
@@ -129,7 +129,7 @@ namespace Game.Tests
             return pinata;
         }
 
-        static Zone BuildZone(int bits, int pinataBits = 0)
+        internal static Zone BuildZone(int bits, int pinataBits = 0)
         {
             Scenes.Boot();
             prefabs = new GameObject("Prefabs");
@@ -182,7 +182,7 @@ namespace Game.Tests
             return zone;
         }
 
-        static void Start(Zone zone)
+        internal static void Start(Zone zone)
         {
             zone.level.SetActive(true);
             zone.root.gameObject.SetActive(true);
@@ -370,7 +370,7 @@ namespace Game.Tests
             Assert.Equal("1", zone.levelUI.bitsText.text);
         }
 
-        static Collectibles Course(Zone zone, int count)
+        internal static Collectibles Course(Zone zone, int count)
         {
             GameObject prefab = Child(prefabs, "FollowingCollectible");
             FollowingCollectible following = prefab.AddComponent<FollowingCollectible>();
@@ -381,7 +381,7 @@ namespace Game.Tests
             course.collectiblePrefab = prefab;
             course.audioSource = course.gameObject.AddComponent<AudioSource>();
             course.audioSource.clip = AudioClip.Create("pick", 4410, 1, 44100, false);
-            course.positions = Enumerable.Range(0, count).Select(i => Child(zone.level, "Position" + i)).ToList();
+            course.positions = Enumerable.Range(0, count).Select(i => Child(course.gameObject, "Position" + i)).ToList();
             return course;
         }
 

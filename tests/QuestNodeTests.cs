@@ -671,6 +671,56 @@ namespace Game.Tests
             Assert.False(config.obstaclesParent.activeSelf);
             Assert.True(bench.activeSelf);
         }
+
+        [Fact]
+        public void ACollectibleCourseTimesOutAndOnceResetCountsEachPickupOnceToTheEnd()
+        {
+            MissionScreen screen = BuildMissionScreen();
+            screen.countdownText = Scenes.Add<TextMeshProUGUI>(screen.obstacleCourseUI, "Countdown");
+            screen.elementAnimator = screen.elementCountText.gameObject.AddComponent<Animator>();
+            var zone = CollectibleTests.BuildZone(0);
+            MagicObstacleCourseConfiguration config = Scenes.Add<MagicObstacleCourseConfiguration>(level, "CourseConfiguration", false);
+            config.obstaclesParent = Scenes.Add<Transform>(config.gameObject, "Obstacles", false).gameObject;
+            config.collectiblesParent = CollectibleTests.Course(zone, 2);
+            config.courseCollectiblesAmount = 2;
+            config.courseTime = 3;
+            config.missionData = ScriptableObject.CreateInstance<ElementCountMissionScreenData>();
+            config.gameObject.SetActive(true);
+            ObstacleCourseGameNode course = Node<ObstacleCourseGameNode>("Course");
+            course.setupSequenceNode = Timer(course, "Ready", 0.5f);
+            course.setupSequenceNode.gameObject.SetActive(true);
+            course.timeOutNode = Timer(course, "TooSlow", 10f);
+            ResetNode retry = Node<ResetNode>("TryAgain");
+            retry.nodeToReset = course;
+            course.completionNode = Timer(course, "WellDone", 0f);
+            List<GameNode> done = Done(course);
+            CollectibleTests.Start(zone);
+            course.gameObject.SetActive(true);
+            Frames(1);
+            FollowingCollectible[] pickups = config.collectiblesParent.GetComponentsInChildren<FollowingCollectible>();
+
+            Assert.Equal("3", screen.countdownText.text);
+            Enter(pickups[0].characterTrigger);
+            Assert.Equal("1/2", screen.elementCountText.text);
+            Assert.False(pickups[0].gameObject.activeSelf);
+            Seconds(4f);
+            Assert.Equal("0", screen.countdownText.text);
+            Assert.True(course.timeOutNode.gameObject.activeSelf);
+            Assert.Empty(done);
+
+            retry.gameObject.SetActive(true);
+            Assert.True(pickups[0].gameObject.activeSelf);
+            Assert.Equal("0/2", screen.elementCountText.text);
+            Assert.False(course.timeOutNode.gameObject.activeSelf);
+
+            Enter(pickups[0].characterTrigger);
+            Enter(pickups[1].characterTrigger);
+            Assert.Equal("2/2", screen.elementCountText.text);
+            Assert.Empty(done);
+            Frames(2);
+            Assert.True(course.completionNode.gameObject.activeSelf);
+            Assert.Same(course, done[0]);
+        }
         [Fact]
         public void EachGoCountDownNodeEndsOnlyOnItsOwnCountdown()
         {
