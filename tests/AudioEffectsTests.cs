@@ -384,12 +384,13 @@ namespace Game.Tests
             sfx.jumps.terms = new[] { "Voice/SN_Jump" };
             sfx.jumpWhosh = Scenes.Add<RandomAudioClip>(sunny, "Whoosh");
             sfx.jumpWhosh.audioSource = sfx.jumpWhosh.gameObject.AddComponent<AudioSource>();
-            sfx.jumpWhosh.clips = new[] { Clip("whoosh1", 0.5f), Clip("whoosh2", 0.5f) };
+            sfx.jumpWhosh.randomSfx = ScriptableObject.CreateInstance<Fenmetro.RandomSfx>();
+            sfx.jumpWhosh.randomSfx._audioClips = new[] { Clip("whoosh1", 0.5f), Clip("whoosh2", 0.5f) };
 
             sfx.PlayJump();
             Assert.Equal("sn_jump_es", sfx.jumps.audioSource.clip.name);
             Assert.True(sfx.jumps.audioSource.isPlaying);
-            Assert.Contains(sfx.jumpWhosh.audioSource.clip, sfx.jumpWhosh.clips);
+            Assert.Contains(sfx.jumpWhosh.audioSource.clip, sfx.jumpWhosh.randomSfx._audioClips);
             Assert.True(sfx.jumpWhosh.audioSource.isPlaying);
             Seconds(1.1f);
             Assert.False(sfx.jumps.audioSource.isPlaying);

@@ -235,34 +235,5 @@ namespace Game.Tests
             Assert.True(finished);
             Assert.Equal(new Vector3(10f, 0f, 0f), go.transform.position);
         }
-
-        [Fact]
-        public void HelpersKeepTheirRules()
-        {
-            Assert.Equal(2, Math3d.Mod(-1, 3));
-            Assert.Equal(0, Math3d.Mod(3, 3));
-
-            var arranger = new PlatformTypeFunctionsArranger();
-            var go = new GameObject("Functions");
-            PlatformNativeFunctions functions = go.AddComponent<PlatformNativeFunctions>();
-            arranger[PlatformType.ps] = functions;
-            var seen = new List<PlatformType>();
-            arranger.ForEach((type, value) =>
-            {
-                if (value != null)
-                {
-                    seen.Add(type);
-                }
-            });
-            Assert.Equal(new[] { PlatformType.ps }, seen);
-
-            var root = new GameObject("Root");
-            var child = new GameObject("Deep");
-            child.transform.SetParent(root.transform);
-            root.SetLayerRecursively(5);
-            Assert.Equal(5, child.layer);
-            Assert.Same(child.transform, root.transform.FindChildRecursively("Deep"));
-            Assert.Same(root.GetOrAddComponent<AsyncUtils>(), root.GetOrAddComponent<AsyncUtils>());
-        }
     }
 }

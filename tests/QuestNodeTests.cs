@@ -497,7 +497,8 @@ namespace Game.Tests
             MissionScreen screen = BuildMissionScreen();
             RandomAudioClip pickSounds = Scenes.Add<RandomAudioClip>(level, "PickSounds");
             pickSounds.audioSource = pickSounds.gameObject.AddComponent<AudioSource>();
-            pickSounds.clips = new[] { AudioClip.Create("pick", 44100, 1, 44100, false) };
+            pickSounds.randomSfx = ScriptableObject.CreateInstance<Fenmetro.RandomSfx>();
+            pickSounds.randomSfx._audioClips = new[] { AudioClip.Create("pick", 44100, 1, 44100, false) };
             Scenes.Add<LevelSounds>(level, "LevelSounds").pickSounds = pickSounds;
             PickElementsQuestNode quest = Node<PickElementsQuestNode>("FindTheApples");
             quest.missionScreenData = ScriptableObject.CreateInstance<PickElementsMissionScreenData>();

@@ -35,8 +35,6 @@ namespace Cinemachine
 
         public ICinemachineCamera ActiveVirtualCamera => isActiveAndEnabled ? CinemachineCore.Instance.TopCamera() : null;
 
-        public bool IsBlending => _blendTime > 0f;
-
         public Camera OutputCamera => GetComponent<Camera>();
 
         void OnEnable()

@@ -16,8 +16,6 @@ namespace Cinemachine
         readonly List<CinemachineBrain> _brains = new List<CinemachineBrain>();
         readonly List<CinemachineVirtualCameraBase> _cameras = new List<CinemachineVirtualCameraBase>();
 
-        public int BrainCount => _brains.Count;
-
         public CinemachineBrain GetActiveBrain(int index)
         {
             return _brains[index];

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AI: the agent walks straight toward its destination at its speed each frame; the nav mesh covers every point and has no off-mesh links.
+// Stand-in for Unity's UnityEngine.AI: the agent walks straight toward its destination at its speed each frame; the nav mesh covers every point.
 namespace UnityEngine.AI
 {
     public enum ObstacleAvoidanceType
@@ -23,12 +23,6 @@ namespace UnityEngine.AI
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public bool hit { get; set; }
-    }
-
-    public struct OffMeshLinkData
-    {
-        public Vector3 startPos { get; internal set; }
-        public Vector3 endPos { get; internal set; }
     }
 
     public sealed class NavMeshPath
@@ -74,9 +68,6 @@ namespace UnityEngine.AI
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
-        public bool autoTraverseOffMeshLink { get; set; } = true;
-        public bool isOnOffMeshLink => false;
-        public OffMeshLinkData currentOffMeshLinkData => default;
         public Vector3 velocity { get; set; }
 
         Vector3 current => updatePosition ? transform.position : _position;
@@ -94,10 +85,6 @@ namespace UnityEngine.AI
             _destination = target;
             _hasPath = true;
             return true;
-        }
-
-        public void CompleteOffMeshLink()
-        {
         }
 
         public bool Warp(Vector3 newPosition)

@@ -101,15 +101,6 @@ namespace UnityEngine
 
         public int layerCount { get; set; } = 1;
 
-        public void AddState(string name, AnimationClip motion = null, params StateMachineBehaviour[] behaviours)
-        {
-            states.Add(new State { name = name, motion = motion, behaviours = behaviours });
-            if (motion != null && !_clips.Contains(motion))
-            {
-                _clips.Add(motion);
-            }
-        }
-
         internal float LengthOf(string state)
         {
             AnimationClip clip = states.FirstOrDefault(s => s.name == state)?.motion ?? _clips.FirstOrDefault(c => c != null && c.name == state);

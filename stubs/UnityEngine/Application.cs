@@ -4,27 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        WindowsPlayer = 2,
-        LinuxPlayer = 13,
-        PS4 = 25,
-        XboxOne = 27,
-        Switch = 32,
-        Stadia = 34,
-        PS5 = 44
-    }
-
-    public enum SystemLanguage
-    {
-        English = 10,
-        French = 14,
-        German = 15,
-        Italian = 21,
-        Spanish = 34,
-        Unknown = 42
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -33,15 +12,8 @@ namespace UnityEngine
         public static event Action quitting;
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isFocused => true;
         public static string version => "1.0";
-        public static string productName => "Game";
-        public static string companyName => "Fenmetro";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         static string Root
         {
@@ -60,7 +32,6 @@ namespace UnityEngine
         public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(Root, "persistent")).FullName;
         public static string dataPath => Directory.CreateDirectory(Path.Combine(Root, "data")).FullName;
         public static string streamingAssetsPath => Directory.CreateDirectory(Path.Combine(Root, "data", "StreamingAssets")).FullName;
-        public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(Root, "cache")).FullName;
 
         internal static void RaiseLog(string text, LogType type)
         {

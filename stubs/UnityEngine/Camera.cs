@@ -50,18 +50,6 @@ namespace UnityEngine
             set => m_FarClipPlane = value;
         }
 
-        public bool orthographic
-        {
-            get => m_Orthographic;
-            set => m_Orthographic = value;
-        }
-
-        public float orthographicSize
-        {
-            get => m_OrthographicSize;
-            set => m_OrthographicSize = value;
-        }
-
         public int cullingMask
         {
             get => m_CullingMask;
@@ -115,13 +103,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     public static class QualitySettings
@@ -136,11 +117,6 @@ namespace UnityEngine
         public static int GetQualityLevel()
         {
             return _level;
-        }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
-        {
-            _level = index;
         }
     }
 }

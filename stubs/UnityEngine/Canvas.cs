@@ -90,18 +90,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 anchorMin
-        {
-            get => _anchorMin;
-            set => KeepAnchoredPositions(() => _anchorMin = value);
-        }
-
-        public Vector2 anchorMax
-        {
-            get => _anchorMax;
-            set => KeepAnchoredPositions(() => _anchorMax = value);
-        }
-
         public Vector2 sizeDelta
         {
             get => _sizeDelta;

@@ -111,8 +111,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<StandIn.Engine.PendingInvoke> invokes = new List<StandIn.Engine.PendingInvoke>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return StandIn.Engine.StartCoroutine(this, routine);
@@ -148,11 +146,6 @@ namespace UnityEngine
             invokes.Add(new StandIn.Engine.PendingInvoke { method = methodName, due = Time.time + time, rate = -1f });
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            invokes.Add(new StandIn.Engine.PendingInvoke { method = methodName, due = Time.time + time, rate = repeatRate });
-        }
-
         public void CancelInvoke()
         {
             invokes.Clear();
@@ -171,11 +164,6 @@ namespace UnityEngine
         public bool IsInvoking(string methodName)
         {
             return invokes.Exists(i => i.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         static void Write(LogType type, object message)
         {
             string text = message?.ToString() ?? "Null";
@@ -40,8 +38,6 @@ namespace UnityEngine
 
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-
         public static void LogError(object message) => Write(LogType.Error, message);
 
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
@@ -65,10 +61,6 @@ namespace UnityEngine
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true)
         {
         }
     }

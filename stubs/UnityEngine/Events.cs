@@ -14,16 +14,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> calls = new List<Delegate>();
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
     }
 
     [Serializable]

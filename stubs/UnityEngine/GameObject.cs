@@ -302,11 +302,6 @@ namespace UnityEngine
             return StandIn.Engine.AllObjects(typeof(GameObject), false).Cast<GameObject>().FirstOrDefault(g => g.name == name);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();

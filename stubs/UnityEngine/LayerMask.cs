@@ -59,25 +59,6 @@ namespace UnityEngine
             }
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < _names.Length ? _names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.m_Mask;

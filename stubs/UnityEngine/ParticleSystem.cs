@@ -129,8 +129,6 @@ namespace UnityEngine
 
         public bool isEmitting => _playing;
 
-        public int particleCount => _ages.Count;
-
         public void Play(bool withChildren = true)
         {
             foreach (ParticleSystem ps in Systems(withChildren))

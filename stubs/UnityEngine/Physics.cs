@@ -176,8 +176,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; set; }
-        public Vector3 relativeVelocity { get; set; }
-        public Vector3 impulse { get; set; }
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
         public int contactCount => contacts.Length;
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;

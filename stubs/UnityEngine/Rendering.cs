@@ -87,8 +87,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
 
         public void SetTexture(int nameID, Texture value) => _properties[nameID] = value;
-
-        public Texture GetTexture(int nameID) => _properties.TryGetValue(nameID, out object v) ? v as Texture : null;
     }
 
     public sealed class MaterialPropertyBlock
@@ -121,12 +119,6 @@ namespace UnityEngine
         {
             get => m_CastShadows;
             set => m_CastShadows = value;
-        }
-
-        public Bounds localBounds
-        {
-            get => m_LocalBounds;
-            set => m_LocalBounds = value;
         }
 
         public Bounds bounds
@@ -258,11 +250,6 @@ namespace UnityEngine
         readonly List<Vector3> _positions = new List<Vector3>();
 
         public int positionCount => _positions.Count;
-
-        public void AddPosition(Vector3 position)
-        {
-            _positions.Add(position);
-        }
 
         public void Clear()
         {

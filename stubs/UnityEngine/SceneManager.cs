@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
         public string name => _name;
         public int handle => _handle;
         public int buildIndex => SceneManager.buildScenes.IndexOf(_name);
-        public bool isLoaded => SceneManager.loaded.Contains(_name);
         public bool IsValid() => _name != null;
         public string path => _name == null ? null : "Assets/Scenes/" + _name + ".unity";
 
@@ -59,8 +58,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => loaded.Count;
 
-        public static int sceneCountInBuildSettings => buildScenes.Count;
-
         public static Scene GetActiveScene() => _active;
 
         public static bool SetActiveScene(Scene scene)
@@ -74,8 +71,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) => new Scene { _name = loaded[index], _handle = loaded[index].GetHashCode() };
 
         public static Scene GetSceneByName(string name) => loaded.Contains(name) ? new Scene { _name = name, _handle = name.GetHashCode() } : default;
-
-        public static Scene GetSceneByBuildIndex(int index) => GetSceneByName(buildScenes[index]);
 
         static string NameOf(int index) => index >= 0 && index < buildScenes.Count ? buildScenes[index] : throw new ArgumentException("Scene " + index + " is not in the build settings");
 
@@ -99,20 +94,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             return LoadSceneAsync(NameOf(sceneBuildIndex), mode);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var op = new AsyncOperation();
-            Scene scene = GetSceneByName(sceneName);
-            foreach (GameObject root in scene.GetRootGameObjects())
-            {
-                StandIn.Engine.DestroyNow(root);
-            }
-            loaded.Remove(sceneName);
-            sceneUnloaded?.Invoke(scene);
-            op.Complete();
-            return op;
         }
 
         internal static void ApplyPendingLoad()

@@ -213,11 +213,6 @@ namespace UnityEngine
             return rotation * d;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
-
         public Vector3 TransformVector(Vector3 v)
         {
             return TransformPoint(v) - TransformPoint(Vector3.zero);
@@ -319,31 +314,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent._children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (_parent != null)
@@ -351,16 +321,6 @@ namespace UnityEngine
                 _parent._children.Remove(this);
                 _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
             }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
     }
 }

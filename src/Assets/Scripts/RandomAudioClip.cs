@@ -1,17 +1,14 @@
+using Fenmetro;
 using UnityEngine;
 
 public class RandomAudioClip : MonoBehaviour
 {
     public AudioSource audioSource;
-    public AudioClip[] clips = new AudioClip[0];
+    public RandomSfx randomSfx;
 
     public void PlayRandom()
     {
-        if (clips.Length == 0)
-        {
-            return;
-        }
-        audioSource.clip = clips[Random.Range(0, clips.Length)];
+        audioSource.clip = randomSfx.Pick();
         audioSource.Play();
     }
 }

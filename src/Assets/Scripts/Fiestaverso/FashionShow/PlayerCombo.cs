@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using Fenmetro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using I2.Loc;
 using UnityEngine.Playables;

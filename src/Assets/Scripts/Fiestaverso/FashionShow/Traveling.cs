@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using DG.Tweening;
-using UnityEngine.Assertions;
 
 public class Traveling : MonoBehaviour
 {
