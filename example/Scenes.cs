@@ -51,12 +51,14 @@ namespace Example
             fullScreen.fadeUI = Add<FadeUI>(fullScreen.gameObject, "Fade");
             fullScreen.fadeUI.GetComponent<CanvasGroup>().alpha = 1f;
             fullScreen.fadeUI.GetComponent<FloatInterpolator>().value = 1f;
+            fullScreen.fadeUI.GetComponent<FloatInterpolator>()._useUnescaled = true;
             bs.sceneLoadFader.fullScreenTransition = fullScreen;
             var audioTransition = Add<AudioTransition>(fader, "AudioTransition");
             audioTransition.fadeAudio = Add<FadeAudio>(audioTransition.gameObject, "FadeAudio");
             audioTransition.fadeAudio.audioMixer = mixer;
             audioTransition.fadeAudio.volumeParameter = "MasterVolume";
             audioTransition.fadeAudio.floatInterpolator = audioTransition.fadeAudio.gameObject.AddComponent<FloatInterpolator>();
+            audioTransition.fadeAudio.floatInterpolator._useUnescaled = true;
             bs.sceneLoadFader.audioTransition = audioTransition;
             var saveTransition = Add<SaveTransition>(fader, "SaveTransition");
             Set(saveTransition, "fullScreenTransitionCanvasSave", Add<Canvas>(saveTransition.gameObject, "SaveCanvas"));
@@ -98,6 +100,10 @@ namespace Example
             bs.platformNativeManager.activeInPlatforms[PlatformType.steam] = Add<PlatformNativeFunctionsSteam>(bs.platformNativeManager.gameObject, "Steam", false);
             bs.platformNativeManager.canvasControllerDisconnected = Add<Canvas>(bs.platformNativeManager.gameObject, "ControllerDisconnectedCanvas", false).gameObject;
             bs.achievementManager = Add<AchievementManager>(root, "AchievementManager", false);
+            bs.achievementManager.rootDataObject = Add<RootDataObject>(bs.achievementManager.gameObject, "AchievementsData");
+            bs.achievementManager.rootDataObject.key = "achievements";
+            bs.achievementManager.rootDataObject.keyValues = new DataKeyValue[0];
+            bs.achievementManager.rootDataObject.onData = new UnityEvent();
 
             root.SetActive(true);
             return bs;

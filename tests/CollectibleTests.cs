@@ -15,6 +15,7 @@ namespace Game.Tests
             public GameObject level;
             public LevelExploration exploration;
             public RootDataObject root;
+            public RootDataObject gameData;
             public DataObject zoneData;
             public DataObject scores;
             public CollectibleManager manager;
@@ -146,12 +147,16 @@ namespace Game.Tests
             zone.exploration.playableScene.pauseScreen = Scenes.Add<PauseScreen>(zone.level, "PauseScreen", false);
             zone.exploration.playableScene.inputs.Add(Scenes.Add<LevelInput>(zone.level, "LevelInput", false));
             zone.root = Scenes.Add<RootDataObject>(zone.level, "LevelExploration", false);
+            zone.root.key = "tutorial";
             zone.root.keyValues = new DataKeyValue[0];
             zone.root.onData = new UnityEngine.Events.UnityEvent();
             zone.root.enabled = false;
             zone.exploration.dataObject = zone.root;
-            zone.zoneData = Data(zone.level, "ZoneData", zone.root, "zone");
-            zone.scores = Data(zone.level, "ScoresDataObject", zone.root, "scores");
+            zone.zoneData = Data(zone.level, "ZoneData", zone.root, "collectibles");
+            zone.gameData = Scenes.Add<RootDataObject>(zone.level, "GameData", false);
+            zone.gameData.keyValues = new DataKeyValue[0];
+            zone.gameData.onData = new UnityEngine.Events.UnityEvent();
+            zone.scores = Data(zone.level, "ScoresDataObject", zone.gameData, "scores");
 
             for (int i = 0; i < bits; i++)
             {
@@ -179,12 +184,14 @@ namespace Game.Tests
             zone.levelUI.bitsText = Label(zone.levelUI.gameObject, "Bits");
             zone.levelUI.bitsPanel = zone.levelUI.bitsText.gameObject;
             zone.levelUI.scoresDataObject = zone.scores;
+            zone.levelUI.rollersUI = Scenes.Add<RollersUI>(zone.levelUI.gameObject, "RollersUI", false);
             return zone;
         }
 
         internal static void Start(Zone zone)
         {
             zone.level.SetActive(true);
+            zone.gameData.gameObject.SetActive(true);
             zone.root.gameObject.SetActive(true);
             Frames(2);
         }
@@ -499,7 +506,6 @@ namespace Game.Tests
         {
             Zone zone = BuildZone(0);
             zone.pony.builtinProps = zone.pony.gameObject.AddComponent<BuiltinProps>();
-            zone.levelUI.rollersUI = Scenes.Add<RollersUI>(zone.levelUI.gameObject, "RollersUI", false);
             zone.levelUI.rollersUI.transform.position = new Vector3(100f, 50f, 0f);
             var extras = Scenes.Add<QuestExtrasCanvas>(zone.level, "QuestExtrasCanvas");
             extras.rewardsPivot = extras.transform;
@@ -525,16 +531,15 @@ namespace Game.Tests
 
             Quit();
             zone = BuildZone(0);
+            zone.pony.builtinProps = zone.pony.gameObject.AddComponent<BuiltinProps>();
             Start(zone);
-            Assert.Equal(true, zone.scores.GetObject()["rollers"]);
+            Assert.True(zone.levelUI.rollersUI.gameObject.activeSelf);
         }
 
         [Fact]
         public void AchievementNodesUnlockAndSaveTheirAchievement()
         {
             Zone zone = BuildZone(0);
-            AchievementManager achievements = BaseSystem.Get().achievementManager;
-            achievements.rootDataObject = zone.root;
             AchievementNode node = Scenes.Add<AchievementNode>(zone.level, "Achievement", false);
             Scenes.Set(node, "_achivements", AchievementManager.Achievements.MAGIC_MIRROR);
             var bitsNode = Scenes.Add<AchievementBitsNode>(zone.level, "BitsAchievement", false);
@@ -562,7 +567,7 @@ namespace Game.Tests
             Quit();
             zone = BuildZone(0);
             Start(zone);
-            Dictionary<string, object> saved = zone.root.GetObject();
+            Dictionary<string, object> saved = BaseSystem.Get().achievementManager.rootDataObject.GetObject();
             Assert.Equal(true, saved["MAGIC_MIRROR"]);
             Assert.Equal(true, saved["FIRST_MAGIC_BITS"]);
             Assert.False(saved.ContainsKey("MAGIC_BITS_100"));
@@ -614,8 +619,8 @@ namespace Game.Tests
             };
             VanityItemList list = ScriptableObject.CreateInstance<VanityItemList>();
             list.vanityItems = new List<VanityItem> { m.hat, m.bow, m.crown };
-            DataObject outfit = Data(zone.level, "Customization", zone.root, "custom");
-            DataObject unlocks = Data(zone.level, "MagicMirrorData", zone.root, "mirror");
+            DataObject outfit = Data(zone.level, "Customization", zone.gameData, "customization");
+            DataObject unlocks = Data(zone.level, "MagicMirrorData", zone.gameData, "mirror");
             m.sunny = Customization(zone.pony.gameObject, list, outfit);
             outfit.onData.AddListener(m.sunny.OnData);
 

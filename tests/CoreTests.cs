@@ -177,6 +177,11 @@ namespace Game.Tests
             Assert.True(levelObject == null);
             Assert.Equal("Level", BaseSystem.Get().gameSession.previousScene);
             Assert.Equal(MinigamePJ.Pipp, BaseSystem.Get().gameSession.GetPjFromPlayer(2));
+
+            baseSystem.sceneLoadFader.FullFadeOut();
+            Seconds(1f);
+            baseSystem.sceneLoadFader.audioTransition.fadeAudio.audioMixer.GetFloat("MasterVolume", out float volume);
+            Assert.Equal(0f, volume);
         }
 
         [Fact]

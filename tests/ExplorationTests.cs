@@ -255,17 +255,18 @@ namespace Game.Tests
         }
 
         // The exploration scene: level node with its resources and save tree, playable scene, pause screen, and the pony (or its prefab).
-        LevelExploration BuildLevel(Vector3 ponyPosition, bool ponyFromAddressables = false)
+        LevelExploration BuildLevel(Vector3 ponyPosition, bool ponyFromAddressables = false, string entry = "beachcove")
         {
             var level = new GameObject("Level");
             level.SetActive(false);
             level.AddComponent<NodeResources>().children = new NodeResources[0];
             LevelExploration exploration = level.AddComponent<LevelExploration>();
             RootDataObject root = exploration.dataObject = Data<RootDataObject>(level, "LevelExploration", null, null);
+            root.key = entry;
             root.enabled = false;
             root.onData.AddListener(exploration.OnData);
             Data<DataObject>(level, "SpawnPoint", root, "spawn");
-            DataObject mlp = Data<DataObject>(level, "MLPData", root, "zalvevel");
+            DataObject mlp = Data<DataObject>(level, "MLPData", Data<RootDataObject>(level, "GameData", null, null), "mlp");
             mlp.onData.AddListener(exploration.OnMLPData);
 
             PauseScreen pause = Screen<PauseScreen>(level, "PauseScreen");
@@ -299,7 +300,7 @@ namespace Game.Tests
 
         static Vector3 SavedSpawn()
         {
-            var spawn = (Dictionary<string, object>)Saved()["spawn"];
+            var spawn = (Dictionary<string, object>)((Dictionary<string, object>)Saved()["beachcove"])["spawn"];
             return MiniJSON.Json.ObjectToVector((Dictionary<string, object>)spawn["pos"]);
         }
 
@@ -320,7 +321,7 @@ namespace Game.Tests
             Seconds(2f);
 
             Assert.Equal(new Vector3(1f, 0f, 2f), SavedSpawn());
-            Assert.Equal("BeachCove", ((Dictionary<string, object>)Saved()["zalvevel"])["pscene"]);
+            Assert.Equal("BeachCove", ((Dictionary<string, object>)Saved()["mlp"])["pscene"]);
             Assert.Equal(new Vector3(1f, 0f, 2f), respawn.transform.position);
             Assert.True(level.playableScene.pauseScreen.enabled);
 
@@ -337,6 +338,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(10f, 0f, 20f), respawn.transform.position);
 
             PauseScreen pause = level.playableScene.pauseScreen;
+            BaseSystem.Get().timeScaler.Pause();
             pause.current = pause.pauseMenu;
             pause.pauseMenu.OnExitConfirmed();
             Seconds(3f);
@@ -346,6 +348,12 @@ namespace Game.Tests
             level = BuildLevel(new Vector3(1f, 0f, 2f));
             Frames(2);
             Assert.Equal(new Vector3(10f, 0f, 20f), level.character.transform.position.PlanarXZ());
+
+            Load("TownPark");
+            level = BuildLevel(new Vector3(1f, 0f, 2f), false, "townpark");
+            Frames(2);
+            Assert.Equal(new Vector3(1f, 0f, 2f), level.character.transform.position.PlanarXZ());
+            Assert.Equal(new Vector3(10f, 0f, 20f), SavedSpawn());
         }
 
         [Fact]
@@ -353,7 +361,7 @@ namespace Game.Tests
         {
             Scenes.Boot();
             Frames(2);
-            PlayerPrefs.SetString("data_0", "{\"spawn\":{\"pos\":{\"x\":4,\"y\":0,\"z\":-3},\"rot\":{\"x\":0,\"y\":0,\"z\":0,\"w\":1}}}");
+            PlayerPrefs.SetString("data_0", "{\"beachcove\":{\"spawn\":{\"pos\":{\"x\":4,\"y\":0,\"z\":-3},\"rot\":{\"x\":0,\"y\":0,\"z\":0,\"w\":1}}}}");
             LevelExploration level = BuildLevel(Vector3.zero, true);
             Assert.Null(level.character);
             Seconds(2f);

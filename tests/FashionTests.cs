@@ -169,10 +169,10 @@ namespace Game.Tests
 
             RootDataObject rootData = Add<RootDataObject>(root, "RootData");
             rootData.enabled = false;
-            rootData.keyValues = new DataKeyValue[0];
             rootData.onData = new UnityEvent();
             show.scores = Add<DataObject>(root, "ScoresDataObject");
             show.scores.parent = rootData;
+            rootData.keyValues = new[] { new DataKeyValue { key = "scores", dataObject = show.scores } };
             show.scores.keyValues = new DataKeyValue[0];
             show.scores.data = new Dictionary<string, object>();
             rootData.data = new Dictionary<string, object> { ["scores"] = show.scores.data };

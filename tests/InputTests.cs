@@ -38,9 +38,11 @@ namespace Game.Tests
 
         static ConfigurableGamepadInput AddConfigurablePad(GameObject parent)
         {
-            RootDataObject data = Scenes.Add<RootDataObject>(parent, "GamepadData");
+            RootDataObject data = Scenes.Add<RootDataObject>(parent, "GamepadData", false);
+            data.key = "gamepad";
             data.keyValues = new DataKeyValue[0];
             data.onData = new UnityEngine.Events.UnityEvent();
+            data.gameObject.SetActive(true);
             ConfigurableGamepadInput input = Scenes.Add<ConfigurableGamepadInput>(parent, "ConfigurableGamepadInput");
             input.rootDataObject = data;
             return input;
@@ -151,12 +153,13 @@ namespace Game.Tests
         public void RemappingSwapsButtonsSavesAndIsLoadedOnANewStart()
         {
             Gamepad pad = AddPad();
+            PlayerPrefs.SetString("data_0", "{\"mlp\":{\"pscene\":\"TownPark\"}}");
             Scenes.Boot();
             var root = new GameObject("Inputs");
             ConfigurableGamepadInput input = AddConfigurablePad(root);
             var finished = new List<Event_GamepadRemapFinished>();
             BaseSystem.Get().eventManager.Register<Event_GamepadRemapFinished>(finished.Add);
-            PrimaryMap();
+            Assert.Equal(new ButtonConfiguration().currentConfig, PrimaryMap());
 
             Remap(input, GamepadAction.jump, GamepadButtons.BUTTONWEST);
             Assert.Equal(GamepadButtons.BUTTONWEST, PrimaryMap()[GamepadAction.jump]);

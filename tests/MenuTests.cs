@@ -288,11 +288,14 @@ namespace Game.Tests
         public void BackFromRemapControlsSavesTheGamepadMapAndControlsGoesBack()
         {
             pads.Add(InputSystem.AddDevice<Gamepad>());
+            PlayerPrefs.SetString("data_0", "{\"scores\":{\"bits\":7},\"beachcove\":{\"spawn\":{}}}");
             MenuScene menu = StartMenu();
             var main = (MainMenu)menu.current;
-            RootDataObject gamepadData = Scenes.Add<RootDataObject>(menu.gameObject, "GamepadData");
+            RootDataObject gamepadData = Scenes.Add<RootDataObject>(menu.gameObject, "GamepadData", false);
+            gamepadData.key = "gamepad";
             gamepadData.keyValues = new DataKeyValue[0];
             gamepadData.onData = new UnityEvent();
+            gamepadData.gameObject.SetActive(true);
             Scenes.Add<ConfigurableGamepadInput>(menu.gameObject, "ConfigurableGamepadInput").rootDataObject = gamepadData;
             ControlsMenu controls = Scenes.AddScreen<ControlsMenu>(menu.gameObject, "ControlsMenu", main);
             RemapControlsMenu remap = Scenes.AddScreen<RemapControlsMenu>(menu.gameObject, "RemapControlsMenu", controls);
@@ -303,6 +306,7 @@ namespace Game.Tests
             Assert.True(remap.selectables.current.IsSelected());
             Tap(Key.Space);
             Assert.Contains("\"PrimaryConfiguration\":{\"up\":\"J_UP\"", PlayerPrefs.GetString("data_0"));
+            Assert.Contains("\"scores\":{\"bits\":7},\"beachcove\":{\"spawn\":{}}", PlayerPrefs.GetString("data_0"));
             Assert.Same(controls, menu.current);
 
             Animated(remap, "OnAnimationOut");

@@ -261,13 +261,13 @@ namespace Game.Tests
 
             RootDataObject rootData = Add<RootDataObject>(root, "RootData");
             rootData.enabled = false;
-            rootData.keyValues = new DataKeyValue[0];
             rootData.onData = new UnityEvent();
-            rootData.data = new Dictionary<string, object>();
             scene.scores = Add<DataObject>(root, "ScoresDataObject");
             scene.scores.parent = rootData;
+            rootData.keyValues = new[] { new DataKeyValue { key = "scores", dataObject = scene.scores } };
             scene.scores.keyValues = new DataKeyValue[0];
             scene.scores.data = new Dictionary<string, object>();
+            rootData.data = new Dictionary<string, object> { ["scores"] = scene.scores.data };
 
             SetShotScreen setShot = scene.setShot = Add<SetShotScreen>(root, "SetShotScreen");
             setShot.activationPanel = Child(setShot.gameObject, "Panel", false);
@@ -523,6 +523,7 @@ namespace Game.Tests
             Assert.True(scene.game.audioSource.isPlaying);
 
             AssetReference pony = scene.minigame.ponies[MinigamePJ.Sunny].ponyPrefab;
+            BaseSystem.Get().timeScaler.Pause();
             scene.pauseScreen.onExitConfirmed();
             Assert.False(pony.OperationHandle.IsValid());
             Until(() => SceneManager.GetActiveScene().name == "Town");

@@ -775,6 +775,7 @@ namespace Game.Tests
                 levelUI.bitsPanel = levelUI.bitsText.gameObject;
                 levelUI.scoresDataObject = Scenes.Add<DataObject>(levelUI.gameObject, "Scores");
                 levelUI.scoresDataObject.data = new Dictionary<string, object>();
+                levelUI.rollersUI = Scenes.Add<RollersUI>(levelUI.gameObject, "RollersUI", false);
                 levelUI.gameObject.SetActive(true);
                 ZoneEntryNoticeNode notice = Node<ZoneEntryNoticeNode>("Notice");
                 Scenes.Set(notice, "zoneUI", zoneUI);

@@ -190,6 +190,7 @@ public class SlotsMenu : OptionsMenu {
     }
 
     void LoadSlot(int selectedSlot) {
+        Focusable.Blur();
         BaseSystem baseSystem = BaseSystem.Get();
         baseSystem.gameSession.previousScene = "MenuScene";
         baseSystem.gameSession.wearRollers = false;

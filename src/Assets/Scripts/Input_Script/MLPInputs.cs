@@ -17,7 +17,7 @@ public class MLPInputs : MonoBehaviour
 
     public bool ArePadsConnected(int players)
     {
-        int devices = Gamepad.all.Count + (Keyboard.current != null ? 1 : 0);
+        int devices = Gamepad.all.Count + (players == 1 && Keyboard.current != null ? 1 : 0);
         return players <= devices;
     }
 

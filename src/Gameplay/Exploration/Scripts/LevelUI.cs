@@ -25,6 +25,7 @@ public class LevelUI : MonoBehaviour
     private void Start()
     {
         bitsText.text = GetAmountOfBits().ToString();
+        rollersUI.gameObject.SetActive(Json.GetBool(scoresDataObject.GetObject(), "rollers"));
     }
 
     private void OnDestroy()

@@ -4,19 +4,17 @@ using UnityEngine;
 
 public class RootDataObject : DataObject
 {
+    public string key;
     public Action onRequiredSave = () => { };
 
     void OnEnable()
     {
-        BaseSystem.Get().saveDataHandler.GetData(SetDataObject);
+        BaseSystem.Get().saveDataHandler.GetData(slot => SetDataObject(GetPart(slot)));
     }
 
     protected override Dictionary<string, object> GetData(DataObject child)
     {
-        if (data == null)
-        {
-            SetDataObject(BaseSystem.Get().saveDataHandler.GetDataSync());
-        }
+        GetObject();
         return base.GetData(child);
     }
 
@@ -24,7 +22,7 @@ public class RootDataObject : DataObject
     {
         if (data == null)
         {
-            SetDataObject(BaseSystem.Get().saveDataHandler.GetDataSync());
+            SetDataObject(GetPart(BaseSystem.Get().saveDataHandler.GetDataSync()));
         }
         return data;
     }
@@ -32,6 +30,43 @@ public class RootDataObject : DataObject
     public override void Save(Action onDone = null)
     {
         onRequiredSave();
-        BaseSystem.Get().saveDataHandler.SaveData(GetObject(), () => onDone?.Invoke());
+        DataHandler saveDataHandler = BaseSystem.Get().saveDataHandler;
+        Dictionary<string, object> slot = saveDataHandler.GetDataSync();
+        foreach (RootDataObject root in FindObjectsOfType<RootDataObject>())
+        {
+            if (root != this && root.data != null && root.gameObject.scene == gameObject.scene)
+            {
+                root.SetPart(slot);
+            }
+        }
+        SetPart(slot);
+        saveDataHandler.SaveData(slot, () => onDone?.Invoke());
+    }
+
+    void SetPart(Dictionary<string, object> slot)
+    {
+        if (string.IsNullOrEmpty(key))
+        {
+            foreach (DataKeyValue dkv in keyValues)
+            {
+                if (GetObject().TryGetValue(dkv.key, out object part))
+                {
+                    slot[dkv.key] = part;
+                }
+            }
+        }
+        else
+        {
+            slot[key] = GetObject();
+        }
+    }
+
+    Dictionary<string, object> GetPart(Dictionary<string, object> slot)
+    {
+        if (string.IsNullOrEmpty(key))
+        {
+            return slot;
+        }
+        return slot.TryGetValue(key, out object part) && part is Dictionary<string, object> partData ? partData : new Dictionary<string, object>();
     }
 }

@@ -16,6 +16,11 @@ public class FadeAudio : MonoBehaviour
         audioMixer.SetFloat(volumeParameter, (floatInterpolator.value - 1) * 80);
     }
 
+    void OnDisable()
+    {
+        Update();
+    }
+
     public void FadeIn()
     {
         float targetValue = Mathf.Clamp01((80 + initialValue) / 80);
