@@ -206,6 +206,13 @@ namespace Game.Tests
             MenuScene reloaded = Object.FindObjectOfType<MenuScene>();
             Assert.NotSame(menu, reloaded);
             Assert.Equal("BeachCove", reloaded.dataObject.data["pscene"]);
+
+            var loads = new List<string>();
+            SceneManager.sceneLoaded += (scene, mode) => loads.Add(scene.name);
+            Animated(reloaded.current);
+            Tap(Key.Enter);
+            Seconds(2f);
+            Assert.Equal(new[] { "BeachCove" }, loads);
         }
 
         [Fact]
@@ -492,6 +499,7 @@ namespace Game.Tests
         [Fact]
         public void TwoPlayersWithoutASecondDeviceFallBackToOnePlayer()
         {
+            pads.Add(InputSystem.AddDevice<Gamepad>());
             MenuScene menu = StartMenu();
             MinigamesMenu games = AddMinigamesMenu(menu);
             MenuScreen current = menu.current;
