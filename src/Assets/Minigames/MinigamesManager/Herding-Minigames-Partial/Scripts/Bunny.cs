@@ -172,6 +172,7 @@ public class Bunny_OLD : MonoBehaviour
 
         Restart();
         bunnyHoleUsedTime = Time.time;
+        bunnyAnimController.JumpToHole(onHole);
     }
     
     public void JumpFromHole(Vector3 holePos, Vector3 offsetFromHole, UnityAction onAir)
