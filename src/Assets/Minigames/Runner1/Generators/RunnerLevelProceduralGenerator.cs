@@ -214,19 +214,19 @@ public class RunnerLevelProceduralGenerator : RunnerLevelGenerator
             if (superBoostAvailable1 && superBoostAvailable2)
             {
                 LevelRoad suerBoostRoad;
-                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoostAll);
+                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoostAll) ?? findSuperBoostRoads[0];
                 nextPossibleRoads.Add(suerBoostRoad);
             }
             else if (superBoostAvailable1)
             {
                 LevelRoad suerBoostRoad;
-                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoost1);
+                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoost1) ?? findSuperBoostRoads[0];
                 nextPossibleRoads.Add(suerBoostRoad);
             }
             else
             {
                 LevelRoad suerBoostRoad;
-                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoost2);
+                suerBoostRoad = availableR.Find(findRoad => findRoad.roadType == LevelRoadType.superBoost2) ?? findSuperBoostRoads[0];
                 nextPossibleRoads.Add(suerBoostRoad);
             }
         }
