@@ -5,7 +5,7 @@ public class AudioClipChannel : MonoBehaviour
 {
     public AudioSource audioSource;
     public float requestTolerance = 0.5f;
-    public float lastRequest;
+    public float lastRequest = float.NegativeInfinity;
     private float duration;
     void Start()
     {
