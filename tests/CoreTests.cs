@@ -196,6 +196,14 @@ namespace Game.Tests
             events.Raise(new Event_Test { value = 5 });
 
             Assert.Equal(2, received);
+
+            System.Action<Event_Test> once = null;
+            once = e => { received += 10; events.Unregister(once); };
+            events.Register(once);
+            events.Register(handler);
+            events.Raise(new Event_Test { value = 1 });
+            events.Raise(new Event_Test { value = 1 });
+            Assert.Equal(14, received);
         }
 
         [Fact]

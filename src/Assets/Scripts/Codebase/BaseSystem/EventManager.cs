@@ -31,7 +31,7 @@ public class EventManager : MonoBehaviour
         {
             if (handlers.ContainsKey(typeof(T)))
             {
-                foreach (var handler in handlers[domainEvent.GetType()])
+                foreach (var handler in handlers[domainEvent.GetType()].ToArray())
                 {
                     var action = (Action<T>)handler;
 
