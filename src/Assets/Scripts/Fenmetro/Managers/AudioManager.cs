@@ -174,6 +174,8 @@ namespace Fenmetro
             else
             {
                 channel.gameObject.SetActive(true);
+                channel.outputAudioMixerGroup = _sfxMixerGroup;
+                _sfxFades.RemoveAll(sfxFade => sfxFade._audioSource == channel);
                 channel.loop = false;
                 channel.pitch = 1f;
                 channel.volume = 1f;
@@ -281,11 +283,12 @@ namespace Fenmetro
         }
         public AudioSource StopSfx(AudioClip audioClip, float fadeTime = -1f, AudioSource channel = null)
         {
-            AudioSource channelPlaying = GetSfxPlaying(audioClip);
+            AudioSource channelPlaying = channel != null ? (channel.clip == audioClip && channel.isPlaying ? channel : null) : GetSfxPlaying(audioClip);
             if (channelPlaying!=null)
             {
                 if (fadeTime >= 0)
                 {
+                    _sfxFades.RemoveAll(sfxFade => sfxFade._audioSource == channelPlaying);
                     _sfxFades.Add(new AudioSourceFade()
                     {
                         _audioSource = channelPlaying,
@@ -604,7 +607,7 @@ namespace Fenmetro
 
                 if (_sfxFades[i]._timer >= _sfxFades[i]._fadeTime)
                 {
-                    StopSfx(_sfxFades[i]._audioSource.clip);
+                    _sfxFades[i]._audioSource.Stop();
                     _sfxFades.RemoveAt(i);
                 }
                 else
