@@ -59,6 +59,20 @@ namespace UnityEngine
             }
         }
 
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string layerName in layerNames)
+            {
+                int layer = NameToLayer(layerName);
+                if (layer >= 0)
+                {
+                    mask |= 1 << layer;
+                }
+            }
+            return mask;
+        }
+
         public static implicit operator int(LayerMask mask)
         {
             return mask.m_Mask;

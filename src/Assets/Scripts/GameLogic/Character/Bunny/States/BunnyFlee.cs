@@ -34,7 +34,7 @@ public class BunnyFlee : Character.State
 
         if (null != bunny)
         {
-            if (Physics.Raycast(bunny.transform.position, Vector3.down, out RaycastHit hit, 0.5f, LayerMask.NameToLayer("Uncharacter")))
+            if (Physics.Raycast(bunny.transform.position, Vector3.down, out RaycastHit hit, 0.5f, LayerMask.GetMask("Uncharacter")))
             {
                 var forward = Vector3.Cross(bunny.transform.right, hit.normal).normalized;
                 var newForward = Vector3.Lerp(bunny.transform.forward, forward, 10.0f * Time.fixedDeltaTime);
