@@ -62,7 +62,7 @@ public class BunnyFollowPath : Character.State
                 velocity = (velocity + path) * pathSteering.slowFactor;
 
                 if (Physics.Raycast(bunny.transform.position, Vector3.down, out RaycastHit hit, 0.5f,
-                    LayerMask.NameToLayer("Uncharacter")))
+                    LayerMask.GetMask("Uncharacter")))
                 {
                     var forward = Vector3.Cross(bunny.transform.right, hit.normal).normalized;
                     var newForward = Vector3.Lerp(bunny.transform.forward, forward, Time.fixedDeltaTime);
