@@ -95,7 +95,7 @@ public class BunnyWander : BunnyIdling
             return;
         }
 
-        if (Physics.Raycast(wildBunny.transform.position, Vector3.down, out RaycastHit hit, 0.5f, LayerMask.NameToLayer("Uncharacter")))
+        if (Physics.Raycast(wildBunny.transform.position, Vector3.down, out RaycastHit hit, 0.5f, LayerMask.GetMask("Uncharacter")))
         {
             var forward = Vector3.Cross(wildBunny.transform.right, hit.normal).normalized;
             var newForward = Vector3.Lerp(wildBunny.transform.forward, forward, 10.0f * Time.fixedDeltaTime);
