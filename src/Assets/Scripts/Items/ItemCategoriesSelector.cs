@@ -78,7 +78,9 @@ public class ItemCategoriesSelector : MonoBehaviour
 
     public void OnCategoryLimitReached(bool rightSide)
     {
-        OnSelect(rightSide ? selected.nextRight : selected.nextLeft);
+        var next = rightSide ? selected.nextRight : selected.nextLeft;
+        if (null != next)
+            OnSelect(next);
     }
 
     internal void EquipItem(VanityItem item)
