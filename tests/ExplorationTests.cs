@@ -349,10 +349,15 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal(new Vector3(10f, 0f, 20f), level.character.transform.position.PlanarXZ());
 
+            Dictionary<string, object> slot = Saved();
+            slot["townpark"] = new Dictionary<string, object> { { "spawn", null } };
+            PlayerPrefs.SetString("data_0", MiniJSON.Json.Serialize(slot));
             Load("TownPark");
             level = BuildLevel(new Vector3(1f, 0f, 2f), false, "townpark");
             Frames(2);
             Assert.Equal(new Vector3(1f, 0f, 2f), level.character.transform.position.PlanarXZ());
+            Seconds(1.5f);
+            Assert.True(level.playableScene.pauseScreen.enabled);
             Assert.Equal(new Vector3(10f, 0f, 20f), SavedSpawn());
         }
 

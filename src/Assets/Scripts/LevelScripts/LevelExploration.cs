@@ -128,7 +128,7 @@ public class LevelExploration : GameNode
         if (!dict.ContainsKey("spawn") || dict["spawn"] == null)
         {
             charSpawnObj = DefaultSpawnPoint();
-            dict.Add("spawn", charSpawnObj);
+            dict["spawn"] = charSpawnObj;
         }
         else
         {
