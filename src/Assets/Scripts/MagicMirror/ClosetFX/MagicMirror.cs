@@ -273,7 +273,7 @@ public class MagicMirror : GameNode
         if (data.ContainsKey("unlockableItems"))
         {
             unlockedData = (Dictionary<string, object>)data["unlockableItems"];
-            wasUnlocked = !(bool)unlockedData[unlockedItem.itemIdentifier];
+            wasUnlocked = !(unlockedData.TryGetValue(unlockedItem.itemIdentifier, out var previousState) && (bool)previousState);
             unlockedData[unlockedItem.itemIdentifier] = true;
             data["unlockableItems"] = unlockedData;
         }
