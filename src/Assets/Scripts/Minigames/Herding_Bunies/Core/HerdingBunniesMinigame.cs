@@ -366,7 +366,14 @@ public class HerdingBunniesMinigame : MinigameCore<Score>
         GameplayPhase gameplayPhase = (GameplayPhase) this.minigamePhase;
         gameplayPhase.setShotScreen.GoOut();
         occupiedPositions = 0;
-        InstantiateYard(nPlayer);
+        if (nPlayer == 0)
+        {
+            InstantiateYard(nPlayer);
+        }
+        else
+        {
+            occupiedPositions |= this.yards.yard.Position;
+        }
         if (nPlayer == 0)
         {
             InstantiateBunnies(ref info, nPlayer);
