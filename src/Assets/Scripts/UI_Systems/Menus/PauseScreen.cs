@@ -100,7 +100,7 @@ public class PauseScreen : MenuScreen
     [ContextMenu("ForceResume")]
     public void ForceResume()
     {
-        if (!wasPaused)
+        if (!wasPaused && this.isPause)
         {
             if (this.cameraSet)
             {
