@@ -47,7 +47,7 @@ public class WildCrabOutFromCave : Character.State {
 
         RaycastHit hit;
 
-        if (Physics.Raycast(crab.transform.position, -Vector3.up, out hit, 0.5f, LayerMask.NameToLayer("Uncharacter")))
+        if (Physics.Raycast(crab.transform.position, -Vector3.up, out hit, 0.5f, LayerMask.GetMask("Uncharacter")))
         {
             var desiredRight = Vector3.Cross(crab.transform.right, hit.normal).normalized;
             var right = Vector3.Lerp(crab.transform.forward, desiredRight, Time.fixedDeltaTime);
