@@ -3,11 +3,18 @@ using UnityEngine;
 
 public class DataHandler_JSON : DataHandler
 {
-	public string path = Application.dataPath + "\\ZALVEVEL\\BaseSystem\\SaveDataHandler";
+	public string path;
 	public string fileName = "pruebaSave.txt";
+
+	private void EnsurePath()
+	{
+		if (string.IsNullOrEmpty(path))
+			path = Application.dataPath + "\\ZALVEVEL\\BaseSystem\\SaveDataHandler";
+	}
 
     public override void GetData(System.Action<Dictionary<string, object>> callback)
 	{
+		EnsurePath();
 		if(System.IO.File.Exists(path + "/" + fileName))
 		{	
 			string json = System.IO.File.ReadAllText(path + "/" + fileName);
@@ -30,6 +37,7 @@ public class DataHandler_JSON : DataHandler
 
 	public override void SaveData(Dictionary<string, object> data, System.Action onSaveDone)
 	{
+		EnsurePath();
 		string json = MiniJSON.Json.Serialize(data);
 		Debug.Log("SAVING data:::::::::::::::::: ");
 		Debug.Log(json);
