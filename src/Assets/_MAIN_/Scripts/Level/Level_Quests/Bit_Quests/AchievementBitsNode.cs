@@ -15,6 +15,7 @@ public class AchievementBitsNode : GameNode
 
     private BaseSystem baseSystem;
     private Coroutine bitUnlockCoroutine;
+    private LevelUI desktopPlayLayout;
 
     private WaitForSeconds waitToCheck = new WaitForSeconds(1.5f);
     private Character.ExplorationStates characterStates;
@@ -24,13 +25,25 @@ public class AchievementBitsNode : GameNode
     {
         baseSystem = BaseSystem.Get();
 
-        var desktopPlayLayout = this.GetResource<LevelUI>("");
+        desktopPlayLayout = this.GetResource<LevelUI>("");
         if (!desktopPlayLayout)
             return;
         desktopPlayLayout.OnBitsChanged += OnBitsChanged;
 
         var character = GetCharacter();
         characterStates = (Character.ExplorationStates)character.bodyController.states;
+    }
+
+    private void OnEnable()
+    {
+        if (desktopPlayLayout)
+            desktopPlayLayout.OnBitsChanged += OnBitsChanged;
+    }
+
+    private void OnDisable()
+    {
+        if (desktopPlayLayout)
+            desktopPlayLayout.OnBitsChanged -= OnBitsChanged;
     }
 
     private void OnBitsChanged(int currentBits)
@@ -64,6 +77,8 @@ public class AchievementBitsNode : GameNode
                 Json.Set(baseInfo, bitAchivement.achievement.ToString(), true);
                 baseSystem.achievementManager.rootDataObject.Save(() => { });
                 baseSystem.achievementManager.UnlockAchievement((int)bitAchievements[i].achievement, () => { this.GetResource<DataObject>("LevelExploration").Save(); });
+                if (desktopPlayLayout)
+                    desktopPlayLayout.OnBitsChanged -= OnBitsChanged;
                 onStepDone.Invoke(this);
                 return;
             }
