@@ -791,6 +791,22 @@ namespace Game.Tests
                 Assert.False(zoneUI.gameObject.activeSelf);
                 Assert.True(levelUI.bitsPanel.activeSelf);
                 Assert.Empty(exceptions);
+
+                CanvasGroup firstUI = Scenes.Add<CanvasGroup>(level, "FirstZoneName", false);
+                firstUI.gameObject.AddComponent<RectTransform>();
+                CanvasGroup nextUI = Scenes.Add<CanvasGroup>(level, "NextZoneName", false);
+                nextUI.gameObject.AddComponent<RectTransform>();
+                ZoneEntryNoticeNode first = Node<ZoneEntryNoticeNode>("First");
+                Scenes.Set(first, "zoneUI", firstUI);
+                ZoneEntryNoticeNode next = Node<ZoneEntryNoticeNode>("Next");
+                Scenes.Set(next, "zoneUI", nextUI);
+                List<GameNode> firstDone = Done(first);
+                first.gameObject.SetActive(true);
+                Seconds(2f);
+                next.gameObject.SetActive(true);
+                Seconds(13f);
+                Assert.Equal(new GameNode[] { first }, firstDone);
+                Assert.Equal(new Vector3(800f, 0f, 0f), firstUI.GetComponent<RectTransform>().anchoredPosition3D);
             }
             finally
             {

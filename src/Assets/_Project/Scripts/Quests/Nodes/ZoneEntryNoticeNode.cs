@@ -57,12 +57,11 @@ public class ZoneEntryNoticeNode : GameNode
             CancelInvoke();
             if (null != tweenSequence)
             {
-                levelUI.OnShow -= OnLevelUIShow;
                 tweenSequence.Rewind(true);
-                tweenSequence.OnRewind(() => { 
-                    zoneUI.gameObject.SetActive(false);
-                    tweenSequence.Kill();
-                });
+                tweenSequence.Kill();
+                tweenSequence = null;
+                rectTransform.anchoredPosition3D = endPosition;
+                zoneUI.gameObject.SetActive(false);
             }
         }
         else
