@@ -56,9 +56,8 @@ public class ShowMeshesTrigger : MonoBehaviour
             sunny = character.GetComponent<MLPCharacter>();
             if (sunny != null && sunny.code == "SN")
             {
-                ShowRender(ShowRenderOnEnter);
+                ShowRender(!ShowRenderOnEnter);
             }
-            ShowRender(!ShowRenderOnEnter);
         }
         
 
@@ -68,9 +67,8 @@ public class ShowMeshesTrigger : MonoBehaviour
             sunny = character.GetComponent<MLPCharacter>();
             if (sunny != null && sunny.code == "SN")
             {
-                ShowLights(ShowLightsOnEnter);
+                ShowLights(!ShowLightsOnEnter);
             }
-            ShowLights(!ShowLightsOnEnter);
         }
 
     }
