@@ -55,7 +55,7 @@ public class BodyController : MonoBehaviour
         feet.CastNormals();
 
         grounded = false;
-        bool raycast = Physics.Raycast(caster.position, -Vector3.up, out hit, rayLength + 0.01f, LayerMask.NameToLayer("Uncharacter"));
+        bool raycast = Physics.Raycast(caster.position, -Vector3.up, out hit, rayLength + 0.01f, LayerMask.GetMask("Uncharacter"));
 
         Foot fl = feet.feet[0];
         Foot fr = feet.feet[1];
