@@ -22,7 +22,7 @@ public class BuiltinProps : MonoBehaviour
 
     public void EnableUnfolded(bool enable)
     {
-        EnableWings(enable);
+        EnableWings(!enable);
     }
 
     public void DisableWings()

@@ -497,7 +497,8 @@ namespace Game.Tests
             Frames(2);
             Assert.Same(states.alicorning, states.current);
             Assert.True(pony.builtinProps.horns[0].activeSelf);
-            Assert.True(pony.builtinProps.unflodedWings[0].activeSelf);
+            Assert.True(pony.builtinProps.foldedWings[0].activeSelf);
+            Assert.False(pony.builtinProps.unflodedWings[0].activeSelf);
             Assert.True(pony.characterVSFX.sfx.unicyclingMagic.isPlaying);
             Assert.True(pony.characterVSFX.magicFX.IsPlaying());
 
