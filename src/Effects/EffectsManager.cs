@@ -13,6 +13,8 @@ namespace Fenmetro
         private Dictionary<string, Effect> _effectDefs = new Dictionary<string, Effect>();
         private Dictionary<string, GameObjectPool> _effectPools = new Dictionary<string, GameObjectPool>();
         private List<GameObject> _launchedEffects = new List<GameObject>();
+        private Dictionary<GameObject, int> _launchIds = new Dictionary<GameObject, int>();
+        private int _nextLaunchId = 0;
 
         private GameObject _effectRoot;
 
@@ -27,6 +29,13 @@ namespace Fenmetro
             }
 
             SceneManager.sceneLoaded += OnSceneLoaded;
+        }
+
+        private int GetLaunchId(GameObject obj)
+        {
+            int id;
+            _launchIds.TryGetValue(obj, out id);
+            return id;
         }
 
         public void LoadPack(EffectPack effectPack)
@@ -118,6 +127,8 @@ namespace Fenmetro
             }
 
             effectInstance.SetActive(true);
+            int launchId = ++_nextLaunchId;
+            _launchIds[effectInstance] = launchId;
 
             Vector3 random_offset = new Vector3(UnityEngine.Random.Range(effectDef.minRandomizeOffset.x, effectDef.maxRandomizeOffset.x),
                                                 UnityEngine.Random.Range(effectDef.minRandomizeOffset.y, effectDef.maxRandomizeOffset.y),
@@ -165,7 +176,8 @@ namespace Fenmetro
             {
                 MainSystem.asyncUtils.DelayedAction(() =>
                 {
-                    KillParticleSystem(effectInstance);
+                    if (GetLaunchId(effectInstance) == launchId)
+                        KillParticleSystem(effectInstance);
                 }, effectDef._timeToKill, true);
             }
 
@@ -261,9 +273,11 @@ namespace Fenmetro
                 }
 
                 // kill the entire prefab after
+                int launchId = GetLaunchId(particleEffect);
                 MainSystem.asyncUtils.DelayedAction(() =>
                 {
-                    KillEffect(particleEffect);
+                    if (GetLaunchId(particleEffect) == launchId)
+                        KillEffect(particleEffect);
                 }, totalTime, true);
             }
         }
