@@ -53,10 +53,11 @@ public class Feet : MonoBehaviour
             if (foot.grounded)
             {
                 Vector3 normal = foot.hit.normal.normalized;
-                sum = (sum + normal) / ++n;
+                sum += normal;
+                ++n;
             }
         }
 
-        return sum;
+        return n > 0 ? sum / n : sum;
     }
 }
