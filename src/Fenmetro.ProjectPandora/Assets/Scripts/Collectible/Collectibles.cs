@@ -86,6 +86,7 @@ public class Collectibles : MonoBehaviour
             col.gameObject.SetActive(false);
             col.gameObject.SetActive(true);
         }
+        total = positions.Count;
     }
 
     public void ClearCollectibles()
