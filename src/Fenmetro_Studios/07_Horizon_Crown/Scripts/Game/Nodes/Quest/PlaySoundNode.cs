@@ -11,16 +11,19 @@ public class PlaySoundNode : GameNode
 
     private bool jobDone;
     private float time;
+    private bool started;
 
     void OnEnable()
     {
         jobDone = false;
         time = 0f;
+        started = false;
 
         NonPersistentSingleton<BaseSystem>.Get().asyncUtils.DelayedAction(() =>
         {
             Debug.Log($"Play: {audioSource.clip}");
             audioSource.Play();
+            started = true;
         }, delay);
     }
 
@@ -32,7 +35,7 @@ public class PlaySoundNode : GameNode
     {
         time += Time.deltaTime;
 
-        gameObject.SetActive(!jobDone || audioSource.isPlaying);
+        gameObject.SetActive(!jobDone || !started || audioSource.isPlaying);
 
         if (waitUntilStop && (!audioSource.isPlaying && time >= delay) || !waitUntilStop)
         {
