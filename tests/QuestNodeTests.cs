@@ -205,6 +205,22 @@ namespace Game.Tests
             Assert.Equal(true, quest.dataObject.data["completed"]);
             var saved = (Dictionary<string, object>)baseSystem.saveDataHandler.GetDataSync()["quest"];
             Assert.Equal(true, saved["completed"]);
+
+            QuestNode together = Node<QuestNode>("Together");
+            together.enableAllObjectives = true;
+            together.startNode = Timer(together, "Begin", 0.1f);
+            together.startNode.gameObject.SetActive(true);
+            TimerNode slow = Timer(together, "Slow", 2f);
+            TimerNode quick = Timer(together, "Quick", 1f);
+            together.objectiveNodes = new List<GameNode> { slow, quick };
+            together.completedNode = Timer(together, "Cheer", 0.5f);
+            together.gameObject.SetActive(true);
+            Seconds(1.3f);
+            Assert.False(quick.gameObject.activeSelf);
+            Assert.True(slow.gameObject.activeSelf);
+            Assert.False(together.completedNode.gameObject.activeSelf);
+            Seconds(1f);
+            Assert.True(together.completedNode.gameObject.activeSelf);
         }
         [Theory]
         [InlineData(true)]

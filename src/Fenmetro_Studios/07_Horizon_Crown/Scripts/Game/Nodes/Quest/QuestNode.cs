@@ -72,7 +72,14 @@ public class QuestNode : GameNode
 
         node.gameObject.SetActive(false);
 
-        if (index >= objectiveNodes.Count)
+        if (enableAllObjectives)
+        {
+            if (!objectiveNodes.Exists(n => n.gameObject.activeSelf))
+            {
+                completedNode.gameObject.SetActive(true);
+            }
+        }
+        else if (index >= objectiveNodes.Count)
         {
             completedNode.gameObject.SetActive(true);
         }
