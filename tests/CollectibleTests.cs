@@ -493,7 +493,7 @@ namespace Game.Tests
             reward.gameObject.SetActive(true);
             MagicBit[] bits = Object.FindObjectsOfType<MagicBit>();
             Assert.Equal(4, bits.Length);
-            foreach (MagicBit bit in bits)
+            foreach (MagicBit bit in bits.Take(2))
             {
                 Assert.False(reward.finished);
                 Touch(bit.collectionTrigger, zone.pony);

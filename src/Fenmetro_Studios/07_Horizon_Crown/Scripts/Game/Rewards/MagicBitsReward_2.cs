@@ -37,6 +37,7 @@ public class MagicBitsReward_2 : MonoBehaviour
     void OnEnable()
     {
         finished = false;
+        magicBits.Clear();
         gameNode = gameObject.GetComponentInParent<GameNode>();
 
         instantiatedMagicBits = new List<MagicBit>();
