@@ -54,6 +54,7 @@ public class RewardNode : GameNode, IHandles<Event_MagicBitCollected>
     {
         canEnd = false;
         eventRegistered = false;
+        magicBits.Clear();
 
         reward = GetResource<MonoBehaviour>(rewardName).GetComponent<IReward>();
         reward.GetReward(this);
