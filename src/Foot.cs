@@ -16,7 +16,7 @@ public class Foot : MonoBehaviour
 
         Vector3 origin = caster.transform.position;
 
-        if (Physics.Raycast(origin, Vector3.down, out hit, rayLength, LayerMask.NameToLayer("Uncharacter")))
+        if (Physics.Raycast(origin, Vector3.down, out hit, rayLength, LayerMask.GetMask("Uncharacter")))
         {
             Debug.DrawLine(origin, origin - Vector3.up * hit.distance, Color.yellow);
 
