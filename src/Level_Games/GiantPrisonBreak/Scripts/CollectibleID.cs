@@ -7,7 +7,7 @@ public class CollectibleID : MonoBehaviour
     public PoppingCollectible collectible;
     public System.Action<int, bool> onStatusChange = (a, b) => { };
 
-    public void Start()
+    public void OnEnable()
     {
         if (!collected)
         {
