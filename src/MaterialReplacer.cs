@@ -18,7 +18,7 @@ namespace Fenmetro
             Renderer[] renderers = GetComponentsInChildren<Renderer>();
             foreach (Renderer renderer in renderers)
             {
-                Material[] materials = renderer.materials;
+                Material[] materials = renderer.sharedMaterials;
                 for (int i = 0; i < materials.Length; i++)
                 {
                     if (!ExtArray.Contains(_exceptions, renderer))
@@ -27,7 +27,7 @@ namespace Fenmetro
                     }
                 }
 
-                renderer.materials = materials;
+                renderer.sharedMaterials = materials;
             }
         }
     }
