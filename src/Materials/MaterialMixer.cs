@@ -63,7 +63,11 @@ namespace Fenmetro
                     //Blend value
                     ScriptPlayable<MaterialBehaviour> inputPlayable = (ScriptPlayable<MaterialBehaviour>)playable.GetInput(j);
                     MaterialBehaviour input = inputPlayable.GetBehaviour();
-                    MaterialBehaviour.KeyValue<T> keyValue = keyValuesGetter(input)[i];
+                    MaterialBehaviour.KeyValue<T> keyValue = keyValuesGetter(input).Find(kv => kv.parameterKey == keyValuesInitial[i].parameterKey);
+                    if (keyValue == null)
+                    {
+                        continue;
+                    }
 
                     if (isFloat)
                     {
@@ -76,6 +80,21 @@ namespace Fenmetro
                     }    
 
                     totalWeight += inputWeight;
+                }
+
+                //Fill the remaining weight with the cached default value
+                if (totalWeight < 1f)
+                {
+                    float defaultFloat;
+                    Color defaultColor;
+                    if (isFloat && materialData.defaultFloatValues.TryGetValue(keyValuesInitial[i].parameterKey, out defaultFloat))
+                    {
+                        materialData.blendedFloat += defaultFloat * (1f - totalWeight);
+                    }
+                    else if (isColor && materialData.defaultColorValues.TryGetValue(keyValuesInitial[i].parameterKey, out defaultColor))
+                    {
+                        materialData.blendedColor += defaultColor * (1f - totalWeight);
+                    }
                 }
 
                 //Set properties
