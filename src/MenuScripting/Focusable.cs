@@ -37,7 +37,7 @@ public class Focusable : MonoBehaviour
     //Removes the focused mode
     public static void Blur()
     {
-        if (null != focusable)
+        if (null != (object)focusable)
         {
             //We unregister all events to clear the managment of the buttons
             PlayerInput input = BaseSystem.Get().inputs[0];
