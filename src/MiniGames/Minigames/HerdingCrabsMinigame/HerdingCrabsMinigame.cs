@@ -482,6 +482,7 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
         roundsCurrentDuration = roundsDuration;
         gui.SetTimer(0, (int)roundsCurrentDuration);
         Scores[0].Value = 0;
+        Scores[1].Value = 0;
         gui.SetScore(0, Scores[0].Value);
         roundCounter = 0;
         if (roundPosibilities == null)
@@ -828,7 +829,7 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
                     }
                 }
             }
-            Scores[0].Value += crabScore * bonusModifier;
+            Scores[playerIndex].Value += crabScore * bonusModifier;
 
             if (special)
             {
@@ -837,7 +838,7 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
                     herdingCrabsExits.CrabLair.Entrance.Position);
                 gui.ShowPumpkinSign(1.5f);
             }
-            gui.SetScore(playerIndex, Scores[0].Value);
+            gui.SetScore(playerIndex, Scores[playerIndex].Value);
             lastTimeBetweenPointsForCrabsBonus = Time.time;
             Debug.Log("CRAB BONUS " + bonusModifier);
         }
@@ -871,9 +872,9 @@ public class HerdingCrabsMinigame : MinigameCore<Score>
                 }
             }
 
-            Scores[0].Value = special ? Scores[0].Value + bunnySpecialScore * bonusModifier
-                : Scores[0].Value + bunnyScore * bonusModifier;
-            gui.SetScore(playerIndex, Scores[0].Value);
+            Scores[playerIndex].Value = special ? Scores[playerIndex].Value + bunnySpecialScore * bonusModifier
+                : Scores[playerIndex].Value + bunnyScore * bonusModifier;
+            gui.SetScore(playerIndex, Scores[playerIndex].Value);
             lastTimeBetweenPointsForBunniesBonus = Time.time;
             Debug.Log("BUNNY BONUS " + bonusModifier);
         }
