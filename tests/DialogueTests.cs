@@ -174,6 +174,12 @@ namespace Game.Tests
             Frames(2);
             Assert.True(done > 0);
             Assert.False(BoxShown);
+
+            MessageSequenceQuestNode empty = Scenes.Add<MessageSequenceQuestNode>(root.gameObject, "Empty", false);
+            empty.onStepDone += n => done = -1;
+            empty.gameObject.SetActive(true);
+            Frames(1);
+            Assert.Equal(-1, done);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ public class MessageSequenceQuestNode : GameNode {
 
     void Update()
     {
-        if (0 <= sequenceIndex && sequenceIndex < messageSequence.messages.Length)
+        if (null != messageSequence && 0 <= sequenceIndex && sequenceIndex < messageSequence.messages.Length)
         {
             float elapsed = Time.time - lastInteraction;
 
