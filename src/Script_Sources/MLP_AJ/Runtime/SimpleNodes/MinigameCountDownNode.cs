@@ -18,7 +18,7 @@ public class MinigameCountDownNode : GameNode {
 
     private void Update() {
         time -= Time.deltaTime;
-        timer.SetTime((int)time);
+        timer.SetTime(Mathf.CeilToInt(time));
         if (timer.GetTime() <= 0) {
             onStepDone(this);
         }
