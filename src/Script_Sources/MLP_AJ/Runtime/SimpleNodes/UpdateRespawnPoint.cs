@@ -5,6 +5,7 @@ public class UpdateRespawnPoint : GameNode {
     [SerializeField] private string spawnPointName = "SpawnPoint";
 
     private DataObject dataObject;
+    private RootDataObject rootDataObject;
 
     void Start() {
         dataObject = GetResource<DataObject>(spawnPointName);
@@ -19,9 +20,18 @@ public class UpdateRespawnPoint : GameNode {
             dataObject.onData.AddListener(ReadSpawnPosition);
         }
 
-        RootDataObject rootDataObject = GetResource<RootDataObject>("LevelExploration");
+        rootDataObject = GetResource<RootDataObject>("LevelExploration");
         if (rootDataObject != null) {
             rootDataObject.onRequiredSave += ReadSpawnPosition;
+        }
+    }
+
+    void OnDestroy() {
+        if (dataObject != null) {
+            dataObject.onData.RemoveListener(ReadSpawnPosition);
+        }
+        if (rootDataObject != null) {
+            rootDataObject.onRequiredSave -= ReadSpawnPosition;
         }
     }
 
