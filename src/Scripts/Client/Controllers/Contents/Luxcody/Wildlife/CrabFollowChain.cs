@@ -24,6 +24,15 @@ public class CrabFollowChain : GameNode
         transformChain.Add(GetCharacter().transform);
     }
 
+    private void OnDisable()
+    {
+        foreach (var crab in wildCrabs)
+        {
+            crab.OnPlayerDetected -= OnCrabDetectedPlayer;
+            crab.states.OnStoppedFollowing -= OnCrabStopFollowing;
+        }
+    }
+
     private void OnCrabDetectedPlayer(GameObject player, WildCrab crab)
     {
         crab.states.Follow(transformChain[transformChain.Count - 1]);
