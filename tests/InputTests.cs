@@ -160,6 +160,11 @@ namespace Game.Tests
             var finished = new List<Event_GamepadRemapFinished>();
             BaseSystem.Get().eventManager.Register<Event_GamepadRemapFinished>(finished.Add);
             Assert.Equal(new ButtonConfiguration().currentConfig, PrimaryMap());
+            InputSystem.RemoveDevice(pad);
+            pads.Remove(pad);
+            pad = AddPad();
+            Tap(pad.buttonSouth);
+            Assert.True(input.GetButtonDown(MLPAction.JUMP));
 
             Remap(input, GamepadAction.jump, GamepadButtons.BUTTONWEST);
             Assert.Equal(GamepadButtons.BUTTONWEST, PrimaryMap()[GamepadAction.jump]);

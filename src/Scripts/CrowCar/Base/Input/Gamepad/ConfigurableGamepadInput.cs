@@ -1227,6 +1227,7 @@ public class ConfigurableGamepadInput : GamePadInput, IHandles<Event_GetGamepadB
             if (gamepad.deviceId != gamepadID)
             {
                 gamepadID = gamepad.deviceId;
+                configSet = false;
             }
 
             if (!configSet)
