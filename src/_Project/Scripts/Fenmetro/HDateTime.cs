@@ -40,7 +40,7 @@ namespace Fenmetro {
 
 			for(int i = 0; i < tranches.Count; i++) {
 				bool trancheBeginsAfterCurrentTime = date.Hour <= tranches[i].min && date.Hour <= tranches[i].max; 
-				bool trancheBeginsBeforeCurrentTime = date.Hour >= tranches[i].min && date.Hour <= tranches[i].max;
+				bool trancheBeginsBeforeCurrentTime = date.Hour >= tranches[i].min && date.Hour < tranches[i].max;
 
 				
 				//if the date is in the tranche remove the time until the end of the tranche
