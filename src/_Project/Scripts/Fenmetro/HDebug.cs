@@ -32,7 +32,7 @@ namespace Fenmetro {
 		
 		public static void LogColor(string msg, Color color) {
 			string colorHex = ColorUtility.ToHtmlStringRGB(color);
-			UnityEngine.Debug.LogFormat("<color='#" + colorHex + "'>" + msg + "</color>");
+			UnityEngine.Debug.Log("<color='#" + colorHex + "'>" + msg + "</color>");
 		}
 		
 		public static void LogColor(string msg) {
@@ -57,7 +57,7 @@ namespace Fenmetro {
 
 		public static void LogErrorColor(string msg, Color color) { 
 			string colorHex = ColorUtility.ToHtmlStringRGB(color);
-			UnityEngine.Debug.LogErrorFormat("<color='#" + colorHex + "'>" + msg + "</color>");
+			UnityEngine.Debug.LogError("<color='#" + colorHex + "'>" + msg + "</color>");
 		}
 		
 		public static void LogPS4ErrorColor(string msg) {
@@ -93,7 +93,7 @@ namespace Fenmetro {
 		}
 		
 		public static void LogError(string msg) {
-			UnityEngine.Debug.LogErrorFormat("<color='#" + htmlErrorColor + "'>" + msg + "</color>");
+			UnityEngine.Debug.LogError("<color='#" + htmlErrorColor + "'>" + msg + "</color>");
 		}
 		
 		public static void Benchmark(Action action, int numTimes, string id = "") {
