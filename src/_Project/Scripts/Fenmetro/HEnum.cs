@@ -17,7 +17,7 @@ namespace Fenmetro {
 
 			T[] values = new T[numElements];
 			for(int i = 0; i < values.Length; ++i) {
-				values[i] = (T)(object)i;
+				values[i] = (T)Enum.GetValues(typeof(T)).GetValue(i);
 			}
 
 			return values;
