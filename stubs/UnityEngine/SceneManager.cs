@@ -145,4 +145,12 @@ namespace UnityEngine.SceneManagement
             _active = Make("Boot");
         }
     }
+
+    public static class SceneUtility
+    {
+        public static int GetBuildIndexByScenePath(string scenePath)
+        {
+            return SceneManager.buildScenes.IndexOf(System.IO.Path.GetFileNameWithoutExtension(scenePath));
+        }
+    }
 }

@@ -69,7 +69,7 @@ namespace Fenmetro {
 		}
 
 		public static bool IsSceneIncluded(string path) {
-			return SceneManager.GetSceneByName(path).buildIndex >= 0;
+			return SceneUtility.GetBuildIndexByScenePath(path) >= 0;
 		}
 	}
 
