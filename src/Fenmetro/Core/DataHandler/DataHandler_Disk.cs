@@ -5,11 +5,18 @@ using System.IO;
 
 public class DataHandler_Disk : DataHandler
 {
-    public string path = Application.dataPath + "\\MLP\\BaseSystem\\SaveDataHandler";
+    public string path;
     public string fileName = "pruebaSave.dat";
+
+    private void EnsurePath()
+    {
+        if (string.IsNullOrEmpty(path))
+            path = Application.dataPath + "\\MLP\\BaseSystem\\SaveDataHandler";
+    }
 
     public override void GetData(System.Action<Dictionary<string, System.Object>> callback)
     {        
+        EnsurePath();
         if (File.Exists(path + "/" + fileName))
         {
             BinaryReader br = new BinaryReader(new FileStream(path + "/" + fileName, FileMode.Open));
@@ -38,6 +45,7 @@ public class DataHandler_Disk : DataHandler
 
     public override void SaveData(Dictionary<string, System.Object> data, System.Action onSaveDone)
     {
+        EnsurePath();
         string jsonDB = MiniJSON.Json.Serialize(data);
         Debug.Log("SAVING data:::::::::::::::::: ");
         Debug.Log(jsonDB);
