@@ -27,14 +27,14 @@ namespace Fenmetro {
 			int numElements = GetEnumNumElements<T>();
 
 			int randomVal = UnityEngine.Random.Range(0, numElements);
-			return (T) (object) randomVal;
+			return (T)Enum.GetValues(typeof(T)).GetValue(randomVal);
 		}
 		
 		public static void ForEach<T>(Action<T> action) where T : struct,  IConvertible {
 			int numElements = GetEnumNumElements<T>();
 
 			for(int i = 0; i < numElements; ++i) {
-				action((T)(object)i);
+				action((T)Enum.GetValues(typeof(T)).GetValue(i));
 			}
 		}
 
