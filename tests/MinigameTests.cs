@@ -533,7 +533,7 @@ namespace Game.Tests
         [Fact]
         public void InMultiplayerBothPoniesJoinAndTheSecondPlayerHudShows()
         {
-            Bunnies bunnies = BuildBunnies(2, 30f, Round(("numOfBunnies", 2)));
+            Bunnies bunnies = BuildBunnies(2, 30f, Round(("numOfBunnies", 2)), Round(("numOfBunnies", 1)));
             Scene scene = bunnies.scene;
             Until(() => scene.gui.gui.activeSelf);
 
@@ -545,6 +545,19 @@ namespace Game.Tests
             Assert.True(scene.gui.points[1].gameObject.activeSelf);
             Assert.Equal("Hitch", scene.gui.playerPortraits[1].sprite.name);
             Assert.Equal("30", scene.gui.timers[1].timeText.text);
+
+            for (int player = 0; player < 2; player++)
+            {
+                Bunny bunny = bunnies.game.bunnies[0];
+                Herd(scene.minigame.Characters[player], bunny);
+                bunnies.yard.gameObject.SendMessage("OnTriggerEnter", bunny.GetComponent<Collider>());
+                bunnies.yardExit.gameObject.SendMessage("OnTriggerEnter", bunny.GetComponent<Collider>());
+            }
+            Assert.Equal("10", scene.gui.points[0].pointsText.text);
+            Assert.Equal("20", scene.gui.points[1].pointsText.text);
+            scene.setShot.gameObject.SendMessage("OnScreenShotIn");
+            Until(() => scene.scoreScreen.scoreP2Text.text == "20");
+            Assert.Equal("10", scene.scoreScreen.scoreP1Text.text);
             Assert.Empty(exceptions);
         }
 

@@ -216,11 +216,12 @@ public class HerdingBunniesMinigame : MinigameCore<Score>
         roundsCurrentDuration = roundsDuration;
         gui.SetTimer(0,(int)roundsCurrentDuration);
         Scores[0].Value = 0;
+        Scores[1].Value = 0;
         gui.SetScore(0,Scores[0].Value);
         if (Mode == MinigamePlayersType.multiplayer)
         {
             gui.SetTimer(1,(int)roundsCurrentDuration);
-            gui.SetScore(1,Scores[0].Value);
+            gui.SetScore(1,Scores[1].Value);
         }
         
         roundCounter = 0;
@@ -581,8 +582,8 @@ public class HerdingBunniesMinigame : MinigameCore<Score>
             }
 
 
-            Scores[0].Value = special ? (Scores[0].Value + bunnySpecialScore * multiplier) : (Scores[0].Value + bunnyScore * multiplier);
-            gui.SetScore(nPlayer, Scores[0].Value);
+            Scores[nPlayer].Value = special ? (Scores[nPlayer].Value + bunnySpecialScore * multiplier) : (Scores[nPlayer].Value + bunnyScore * multiplier);
+            gui.SetScore(nPlayer, Scores[nPlayer].Value);
             lastTimeBetweenPointsForBonus = Time.time;
         }
     }
