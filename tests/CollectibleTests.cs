@@ -721,7 +721,7 @@ namespace Game.Tests
         [Fact]
         public void MirrorItemsUnlockByRewardAndByBitsOnceTheMirrorIsOn()
         {
-            PlayerPrefs.SetString("data_0", "{\"mirror\":{\"unlockableItems\":{\"hat\":true,\"crown\":false}}}");
+            PlayerPrefs.SetString("data_0", "{\"mirror\":{\"unlockableItems\":{\"hat\":true}}}");
             Zone zone = BuildZone(0);
             Mirror m = BuildMirror(zone);
             var reward = Scenes.Add<VanityItemReward>(zone.level, "Reward");

@@ -351,7 +351,7 @@ public class MagicMirror : GameNode
             var vanityItem = vanityItemsList.vanityItems[i];
             if (vanityItem.unlockMethod == VanityItem.UnlockMethod.BITS)
             {
-                if (!(bool)unlockedData[vanityItem.itemIdentifier] && vanityItem.requiredBits <= currentBits)
+                if (!(unlockedData.TryGetValue(vanityItem.itemIdentifier, out var unlocked) && (bool)unlocked) && vanityItem.requiredBits <= currentBits)
                 {
                     UnlockItem(vanityItem);
                     toSave = true;
