@@ -205,6 +205,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheKeyboardTutorialShowsTheKeyOfTheAction()
+        {
+            Scenes.Boot();
+            Frames(1);
+            StadiaKeyboardTutorialController tutorial = new GameObject("KeyboardTutorial").AddComponent<StadiaKeyboardTutorialController>();
+            tutorial.key = new GameObject("Key");
+            tutorial.keyText = tutorial.key.AddComponent<UnityEngine.UI.Text>();
+            tutorial.enter = new GameObject("Enter");
+            tutorial.space = new GameObject("Space");
+            tutorial.spaceText = tutorial.space.AddComponent<UnityEngine.UI.Text>();
+            tutorial.arrowButton = new GameObject("Arrows");
+            tutorial.multiButton = new GameObject("Multi");
+
+            tutorial.ShowAnimation((int)StadiaTutorialController.StadiaControllersAnimationTable.jump);
+            Assert.True(tutorial.space.activeSelf);
+            Assert.False(tutorial.key.activeSelf);
+
+            tutorial.ShowAnimation((int)StadiaTutorialController.StadiaControllersAnimationTable.rollerblades);
+            Assert.False(tutorial.space.activeSelf);
+            Assert.True(tutorial.key.activeSelf);
+            Assert.Equal("Y", tutorial.keyText.text);
+        }
+
+        [Fact]
         public void KeyPromptsShowEachKeysOwnName()
         {
             Assert.Equal("Escape", ConfigurableKeyboardInput.GetCorrectKey(Key.Escape));

@@ -3,7 +3,7 @@ using Fenmetro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-public class ConfigurableKeyboardInput : KeyboardInput
+public class ConfigurableKeyboardInput : KeyboardInput, IHandles<Event_GetKeyboardButtonsMap>
 {
     public int index;
 
@@ -15,6 +15,7 @@ public class ConfigurableKeyboardInput : KeyboardInput
 
     protected virtual void Awake()
     {
+        NonPersistentSingleton<BaseSystem>.Get().eventManager.Register<Event_GetKeyboardButtonsMap>(Handle);
     }
 
     protected virtual void SetDefaultControlValues()
@@ -299,8 +300,31 @@ public class ConfigurableKeyboardInput : KeyboardInput
         return result;
     }
 
+    public void Handle(Event_GetKeyboardButtonsMap args)
+    {
+        if (index == 0)
+        {
+            if (!configSet)
+            {
+                SetDefaultControlValues();
+            }
+
+            foreach (var key in primaryConfiguration.Keys)
+            {
+                args.primaryConfig.Add(key, primaryConfiguration[key]);
+            }
+
+            foreach (var key in secondaryConfiguration.Keys)
+            {
+                args.secondaryConfig.Add(key, secondaryConfiguration[key]);
+            }
+        }
+    }
+
     protected override void OnDestroy()
     {
         base.OnDestroy();
+
+        NonPersistentSingleton<BaseSystem>.Get().eventManager.Unregister<Event_GetKeyboardButtonsMap>(Handle);
     }
 }

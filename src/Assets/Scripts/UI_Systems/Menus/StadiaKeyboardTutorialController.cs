@@ -66,6 +66,7 @@ public class StadiaKeyboardTutorialController : StadiaTutorialController
         Dictionary<GamepadAction, Key> joystick = new Dictionary<GamepadAction, Key>();
         Dictionary<GamepadAction, Key> arrows = new Dictionary<GamepadAction, Key>();
 
+        BaseSystem.Get().eventManager.Raise(new Event_GetKeyboardButtonsMap(joystick, arrows));
         if (controlMap == ConfigurationControlMap.Primary)
         {
 
