@@ -76,6 +76,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AOneShotLeavesTheVolumeOfTheSoundPlayingOnItsChannel()
+        {
+            Scenes.Boot();
+            Frames(1);
+            AudioManager audio = MainSystem.audioManager;
+            AudioClip wind = Clip("Wind", 5f), chime = Clip("Chime", 0.2f);
+            AudioSource channel = audio.PlaySfx(wind, true);
+            Assert.Same(audio.sfxAudioSource[0], channel);
+            audio.ModifyVolumeSfx(wind, 0.4f, channel);
+
+            audio.PlaySfxOneShot(chime);
+            Assert.Equal(0.4f, channel.volume);
+            Assert.True(audio.IsPlayingSfx(wind));
+        }
+
+        [Fact]
         public void AskingForTheMusicThatPlaysKeepsItsChannel()
         {
             Scenes.Boot();

@@ -238,7 +238,8 @@ namespace Fenmetro
             // play sound on the free channel
             if (channel != null)
             {
-                channel.volume = 1f;
+                if (!channel.isPlaying)
+                    channel.volume = 1f;
                 channel.PlayOneShot(audioClip, volumeScale);
                 if (_traceSfx)
                     HDebug.LogWithClassFuncionHeader(audioClip.name);
